@@ -55,7 +55,7 @@ namespace OffsetDrafting
                 catch
                 {
                     // The view is restored on both exits, here and after the loop.
-                    PlotSettings.CommandRunner.RestoreView();
+                    PlotSettings.CommandRunner.ZoomPrevious();
                     return;
                 }
                 for (int icount = 0; icount < hatch.NumberOfVertices; icount++)
@@ -85,7 +85,7 @@ namespace OffsetDrafting
                     }
                 }
             }
-            PlotSettings.CommandRunner.RestoreView();
+            PlotSettings.CommandRunner.ZoomPrevious();
         }
         public void DrawOffsetSegment(string name, Polyline poly, Point3d p1, Point3d p2, double dy, Point3d insert)
         {
@@ -106,14 +106,14 @@ namespace OffsetDrafting
             double len = part.Length;
             // The source polyline is hidden only while the strips are drawn. An exception inside
             // leaves it hidden.
-            Drawing2.DrawingDatabase.SetVisible(poly.ObjectId, false);
+            CadTools.DrawingDatabase.SetEntityVisible(poly.ObjectId, false);
             DrawPolylineSegments(name, part, insert, dy);
-            Drawing2.DrawingDatabase.SetVisible(poly.ObjectId, true);
+            CadTools.DrawingDatabase.SetEntityVisible(poly.ObjectId, true);
             Polyline line = new Polyline();
             line.Color = poly.Color;
             line.AddVertexAt(0, new Point2d(insert.X, insert.Y), 0, 0.6 * LayerMapping.LayerMapper.UnitFactor, 0.6 * LayerMapping.LayerMapper.UnitFactor);
             line.AddVertexAt(1, new Point2d(insert.X + len, insert.Y), 0, 0.6 * LayerMapping.LayerMapper.UnitFactor, 0.6 * LayerMapping.LayerMapper.UnitFactor);
-            Drawing2.DrawingDatabase.AddEntity(line);
+            CadTools.DrawingDatabase.AddEntityToCurrentSpace(line);
             
             PlotSettings.CommandRunner.RunCommand(false, new object[] { Protection.ProtectionGuard.DecodeBase64Text("ZAByAGEAdwBvAHIAZABlAHIA"),
                 line.ObjectId, "", Protection.ProtectionGuard.DecodeBase64Text("YgA=") });
@@ -167,15 +167,15 @@ namespace OffsetDrafting
             // AutoCAD polygon selection only finds entities inside the current view, so the window
             // is fitted to the polygon before selecting.
             PlotSettings.CommandRunner.ZoomWindow(acf.Min, acf.Max);
-            Selection.EntitySelector selector = new Selection.EntitySelector();
-            ObjectId[] ct3 = selector.SelectInPolygon(ab, null);
-            PlotSettings.CommandRunner.RestoreView();
+            Selection2.EntitySelector selector = new Selection2.EntitySelector();
+            ObjectId[] ct3 = selector.SelectWindowPolygonObjectIds(ab, null);
+            PlotSettings.CommandRunner.ZoomPrevious();
 
 
             // Copies are placed 3*dy below the insertion point, then rotated by the segment
             // bearing about c1.
             bb = new Point3d(insp.X, insp.Y - (dy) * 3, insp.Z);
-            Drawing2.DrawingDatabase.CopyRotated(ct3, c1, bb, PolylineTools.PolylineUtilities.GetBearing(c1, c2), poly.ObjectId);
+            CadTools.DrawingDatabase.CopyEntitiesRotated(ct3, c1, bb, PolylineTools.PolylineUtilities.GetBearing(c1, c2), poly.ObjectId);
             ab.Clear();
             // bd is the segment length, e.g. (0,0) to (3,4) gives 5. It sets the straight strip's
             // width.
@@ -187,44 +187,44 @@ namespace OffsetDrafting
             PlotSettings.CommandRunner.ZoomWindow(new Point3d(insp.X - 3, insp.Y - (dy) * 4 - 3, 0), new Point3d(insp.X + bd + 3, insp.Y + (dy) + 3, 0));
             // A crossing selection also catches copied entities that stick out past the strip
             // edges.
-            ct3 = selector.SelectCrossingPolygon(ab, null);
-            Drawing2.DrawingDatabase.AdjustEntities(ct3, bb, insp);
+            ct3 = selector.SelectCrossingPolygonObjectIds(ab, null);
+            CadTools.DrawingDatabase.MoveEntities(ct3, bb, insp);
             
             TypedValue[] filterlist1 = new TypedValue[1] { new TypedValue(0, Protection.ProtectionGuard.DecodeBase64Text("bQB0AGUAeAB0ACwAdABlAHgAdAAsAGkAbgBzAGUAcgB0AA==")) };
             SelectionFilter textFilter = new SelectionFilter(filterlist1);
             PlotSettings.CommandRunner.ZoomWindow(new Point3d(insp.X - 5, insp.Y - dy * 4 - 5, 0), new Point3d(insp.X + bd + 5, insp.Y + dy + 5, 0));
             // A second pass picks up only entities matching the type filter, over a wider view.
             // ct3 is checked for null because nothing may match.
-            ct3 = selector.SelectInPolygon(ab, textFilter);
-            if (ct3 != null) Drawing2.DrawingDatabase.AdjustEntities(ct3, bb, insp);
+            ct3 = selector.SelectWindowPolygonObjectIds(ab, textFilter);
+            if (ct3 != null) CadTools.DrawingDatabase.MoveEntities(ct3, bb, insp);
             PlotSettings.CommandRunner.ZoomWindow(new Point3d(insp.X - 10, insp.Y - dy * 4 - 10, 0), new Point3d(insp.X + bd + 10, insp.Y + dy + 10, 0));
-            ct3 = selector.SelectInPolygon(ab, null);
+            ct3 = selector.SelectWindowPolygonObjectIds(ab, null);
             Polyline sds = new Polyline();
             sds.AddVertexAt(0, new Point2d(bb.X, bb.Y + dy), 0, 0, 0);
             sds.AddVertexAt(1, new Point2d(bb.X + bd, bb.Y + dy), 0, 0, 0);
             sds.AddVertexAt(2, new Point2d(bb.X + bd, bb.Y - dy), 0, 0, 0);
             sds.AddVertexAt(3, new Point2d(bb.X, bb.Y - dy), 0, 0, 0);
             sds.Closed = true;
-            Drawing2.DrawingDatabase.AddEntity(sds);
+            CadTools.DrawingDatabase.AddEntityToCurrentSpace(sds);
             // The behaviour depends on name matching one of two fixed strings. Any other name
             // leaves just the frame.
             if (name == Protection.ProtectionGuard.DecodeBase64Text("WABDAGwAaQBwAA==")) ClipSegment(ct3, bb, sds, insp);
-            if (name == Protection.ProtectionGuard.DecodeBase64Text("VAByAGkAbQA=")) { TrimOffsets(sds, 6); ct3 = selector.SelectInPolygon(ab, null); Drawing2.DrawingDatabase.AdjustEntities(ct3, bb, insp); }
+            if (name == Protection.ProtectionGuard.DecodeBase64Text("VAByAGkAbQA=")) { TrimOffsets(sds, 6); ct3 = selector.SelectWindowPolygonObjectIds(ab, null); CadTools.DrawingDatabase.MoveEntities(ct3, bb, insp); }
         }
         private void ClipSegment(ObjectId[] ids, Point3d ac, Polyline bcd, Point3d ce)
         {
 
             // The selected entities are gathered into a block at ac. That block is inserted there,
             // clipped by the frame, and moved with the frame from ac to ce.
-            ObjectId blockId = Drawing2.DrawingDatabase.CreateBlock(ids, Protection.ProtectionGuard.DecodeBase64Text("KgBzAA=="), ac, true);
-            Autodesk.AutoCAD.DatabaseServices.BlockReference reference = Drawing2.DrawingDatabase.InsertBlock(blockId, ac);
+            ObjectId blockId = CadTools.DrawingDatabase.CreateBlockFromEntities(ids, Protection.ProtectionGuard.DecodeBase64Text("KgBzAA=="), ac, true);
+            Autodesk.AutoCAD.DatabaseServices.BlockReference reference = CadTools.DrawingDatabase.InsertBlockReference(blockId, ac);
             if (reference != null)
             {
                 PlotSettings.CommandRunner.RunCommand(false, new object[] { Protection.ProtectionGuard.DecodeBase64Text("WABDAEwASQBQAA=="),
                     reference.ObjectId, "", Protection.ProtectionGuard.DecodeBase64Text("TgA="), Protection.ProtectionGuard.DecodeBase64Text("UwA="), bcd.ObjectId });
-                Drawing2.DrawingDatabase.MoveEntity(reference.ObjectId, ac, ce);
+                CadTools.DrawingDatabase.MoveEntity(reference.ObjectId, ac, ce);
             }
-            Drawing2.DrawingDatabase.MoveEntity(bcd.ObjectId, ac, ce);
+            CadTools.DrawingDatabase.MoveEntity(bcd.ObjectId, ac, ce);
         }
         private int FindSegmentIndex(Polyline pd1, Point3d pd3)
         {

@@ -71,7 +71,7 @@ namespace PolylineDrawing
             secondPoint = pointResult.Value;
             // The polyline is appended before the first vertex is added, because AddVertex opens
             // it by ObjectId.
-            Drawing2.DrawingDatabase.AppendEntity(polyline);
+            CadTools.DrawingDatabase.AddEntityToCurrentSpace(polyline);
             AddVertex(polyline, 0, new Point2d(firstPoint.X, firstPoint.Y), 0);
             AddVertex(polyline, 1, new Point2d(secondPoint.X, secondPoint.Y), 0);
             PromptPointOptions nextOptions = new PromptPointOptions(

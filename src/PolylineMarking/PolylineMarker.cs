@@ -50,7 +50,7 @@ namespace PolylineMarking
                 dx = 1 * LayerMapper.UnitFactor * Math.Cos(angle);
                 dy = 1 * LayerMapper.UnitFactor * Math.Sin(angle);
                 tick.AddVertexAt(1, new Point2d(outerPoint.X - dx, outerPoint.Y - dy), 0, 0, 0);
-                Drawing2.DrawingDatabase.AddToCurrentSpace(tick);
+                CadTools.DrawingDatabase.AddEntityToCurrentSpace(tick);
                 Polyline rung = new Polyline();
                 rung.Linetype = ProtectionGuard.DecodeBase64Text("YwBvAG4AdABpAG4AdQBvAHUAcwA=");
                 distance += 2 * LayerMapper.UnitFactor;
@@ -61,7 +61,7 @@ namespace PolylineMarking
                 innerPoint = inner2d.GetClosestPointTo(outerPoint, false);
                 rung.AddVertexAt(0, new Point2d(outerPoint.X, outerPoint.Y), 0, 0, 0);
                 rung.AddVertexAt(1, new Point2d(innerPoint.X, innerPoint.Y), 0, 0, 0);
-                Drawing2.DrawingDatabase.AddToCurrentSpace(rung);
+                CadTools.DrawingDatabase.AddEntityToCurrentSpace(rung);
                 distance += 2 * LayerMapper.UnitFactor;
             }
 
@@ -91,7 +91,7 @@ namespace PolylineMarking
                     // and is tagged with the same entity name.
                     offsetRail = rail.GetOffsetCurves(gauge)[0] as Polyline2d;
                     offsetRail.Layer = rail.Layer;
-                    Drawing2.DrawingDatabase.AddToCurrentSpace(offsetRail);
+                    CadTools.DrawingDatabase.AddEntityToCurrentSpace(offsetRail);
                     utilities.TagEntityName(offsetRail, ProtectionGuard.DecodeBase64Text("nU/Ua4tPwZTvjQ=="));
                     // Arrows start 5 units along the rail and repeat every 10. With UnitFactor 1,
                     // they fall at 5, 15, 25, and so on.
@@ -115,7 +115,7 @@ namespace PolylineMarking
                         // This is inserted at index 0 as well, so the offset-side point becomes
                         // the first vertex and the rail-side point the second.
                         arrow.AddVertexAt(0, new Point2d(offsetPoint.X + dx, offsetPoint.Y + dy), 0, 0.4 * LayerMapper.UnitFactor, 0.4 * LayerMapper.UnitFactor);
-                        Drawing2.DrawingDatabase.AddToCurrentSpace(arrow);
+                        CadTools.DrawingDatabase.AddEntityToCurrentSpace(arrow);
                         distance += 10 * LayerMapper.UnitFactor;
                     }
 
@@ -144,7 +144,7 @@ namespace PolylineMarking
                 bearing = PolylineUtilities.GetBearing(current, next) + utilities.AngleClockwise(previous, current, next) / 2;
                 // The command angle is the bisector negated, with a fixed suffix appended. The
                 // insert scale is UnitFactor.
-                PlotSettings.CommandRunner.SendCommand(false,
+                PlotSettings.CommandRunner.RunCommand(false,
                  ProtectionGuard.DecodeBase64Text("LQBpAG4AcwBlAHIAdAA="), ProtectionGuard.DecodeBase64Text("eAAxADAA"), current, LayerMapper.UnitFactor, -bearing + ProtectionGuard.DecodeBase64Text("cgA="));
                
                 previous = polyline.GetPoint3dAt(i);
@@ -154,7 +154,7 @@ namespace PolylineMarking
             // tag is used on every entity this class marks.
             ResultBuffer xdata = new ResultBuffer(
                 new TypedValue((int)DxfCode.Text, entityName));
-            Drawing2.DrawingDatabase.SetXData(polyline.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
+            CadTools.DrawingDatabase.SetExtensionRecord(polyline.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
         }
 
         public void DrawRectangleSides(Polyline polyline, string entityName, bool drawEnds)
@@ -174,7 +174,7 @@ namespace PolylineMarking
                 // Subtracting PI points the mark the opposite way along the corner bisector from
                 // the one MarkSegmentsWithXData uses.
                 rotation = PolylineUtilities.GetBearing(pointB, pointC) + utilities.AngleClockwise(pointA, pointB, pointC) / 2 - Math.PI;
-                PlotSettings.CommandRunner.SendCommand(false,
+                PlotSettings.CommandRunner.RunCommand(false,
                  ProtectionGuard.DecodeBase64Text("LQBpAG4AcwBlAHIAdAA="), ProtectionGuard.DecodeBase64Text("eAAxADAA"), pointB, LayerMapper.UnitFactor, -rotation + ProtectionGuard.DecodeBase64Text("cgA="));
                 pointA = polyline.GetPoint3dAt(i);
             }
@@ -184,7 +184,7 @@ namespace PolylineMarking
             pointB = polyline.GetPoint3dAt(1);
             pointC = polyline.GetPoint3dAt(2);
             Point3d pointD = polyline.GetPoint3dAt(3);
-            Drawing2.DrawingDatabase.EraseEntity(polyline.ObjectId);
+            CadTools.DrawingDatabase.EraseEntity(polyline.ObjectId);
             // Sides AB and CD are drawn only when drawEnds is set, and they get their own fixed
             // linetype. Sides BC and DA are always drawn.
             if (drawEnds)
@@ -193,28 +193,28 @@ namespace PolylineMarking
                 sideAB.StartPoint = pointA;
                 sideAB.EndPoint = pointB;
                 sideAB.Linetype = ProtectionGuard.DecodeBase64Text("eAA2AA==");
-                Drawing2.DrawingDatabase.AddToCurrentSpace(sideAB);
+                CadTools.DrawingDatabase.AddEntityToCurrentSpace(sideAB);
                 Line sideCD = new Line();
                 sideCD.StartPoint = pointC;
                 sideCD.EndPoint = pointD;
                 sideCD.Linetype = ProtectionGuard.DecodeBase64Text("eAA2AA==");
-                Drawing2.DrawingDatabase.AddToCurrentSpace(sideCD);
+                CadTools.DrawingDatabase.AddEntityToCurrentSpace(sideCD);
             }
             Line sideBC = new Line();
             sideBC.StartPoint = pointB;
             sideBC.EndPoint = pointC;
             sideBC.Linetype = polyline.Linetype;
-            Drawing2.DrawingDatabase.AddToCurrentSpace(sideBC);
+            CadTools.DrawingDatabase.AddEntityToCurrentSpace(sideBC);
             Line sideDA = new Line();
             sideDA.StartPoint = pointD;
             sideDA.EndPoint = pointA;
             sideDA.Linetype = polyline.Linetype;
-            Drawing2.DrawingDatabase.AddToCurrentSpace(sideDA);
+            CadTools.DrawingDatabase.AddEntityToCurrentSpace(sideDA);
             // Only sides BC and DA carry the entity name. The end sides are left untagged.
             ResultBuffer xdata = new ResultBuffer(
                 new TypedValue((int)DxfCode.Text, entityName));
-            Drawing2.DrawingDatabase.SetXData(sideDA.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
-            Drawing2.DrawingDatabase.SetXData(sideBC.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
+            CadTools.DrawingDatabase.SetExtensionRecord(sideDA.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
+            CadTools.DrawingDatabase.SetExtensionRecord(sideBC.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
 
         }
 
@@ -223,12 +223,12 @@ namespace PolylineMarking
             // The source is tagged before the prompt, so it keeps the tag even if the user stops
             // afterwards.
             ResultBuffer xdata = new ResultBuffer(new TypedValue((int)DxfCode.Text, entityName));
-            Drawing2.DrawingDatabase.SetXData(polyline.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
+            CadTools.DrawingDatabase.SetExtensionRecord(polyline.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
             double opening = Tools.GetXX.GetDouble(ProtectionGuard.DecodeBase64Text("CgCTj2VR8FM2lr1bpl4oAP5WYpdVU01PKQAM/+ZdLQAgAPNTKwA6AA=="));
             // A zero opening removes the source polyline and draws nothing.
             if (opening == 0)
             {
-                Drawing2.DrawingDatabase.EraseEntity(polyline.ObjectId);
+                CadTools.DrawingDatabase.EraseEntity(polyline.ObjectId);
                 return;
             }
             if (mode == ProtectionGuard.DecodeBase64Text("VQA="))
@@ -243,8 +243,8 @@ namespace PolylineMarking
                     offset += spacing * LayerMapper.UnitFactor;
                     if (Math.Abs(offset) > Math.Abs(opening)) return;
                     offsetCurve = polyline.GetOffsetCurves(offset)[0] as Polyline;
-                    Drawing2.DrawingDatabase.AddToCurrentSpace(offsetCurve);
-                    Drawing2.DrawingDatabase.SetXData(offsetCurve.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
+                    CadTools.DrawingDatabase.AddEntityToCurrentSpace(offsetCurve);
+                    CadTools.DrawingDatabase.SetExtensionRecord(offsetCurve.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
                 }
             }
 
@@ -265,14 +265,14 @@ namespace PolylineMarking
                 {
                     return;
                 }
-                Drawing2.DrawingDatabase.AddToCurrentSpace(offsetCurve);
-                Drawing2.DrawingDatabase.SetXData(offsetCurve.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
+                CadTools.DrawingDatabase.AddEntityToCurrentSpace(offsetCurve);
+                CadTools.DrawingDatabase.SetExtensionRecord(offsetCurve.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
                 Line baseLine = new Line();
                 baseLine.StartPoint = start;
                 // The base line joins the first source vertex to the first vertex of the offset
                 // copy. Its parallel copies fill the first segment.
                 baseLine.EndPoint = offsetCurve.GetPoint3dAt(0);
-                Drawing2.DrawingDatabase.AddToCurrentSpace(baseLine);
+                CadTools.DrawingDatabase.AddEntityToCurrentSpace(baseLine);
                 
                 double offset = 0;
                 // Copies are spaced along the first segment's length, measured between vertices 0
@@ -285,7 +285,7 @@ namespace PolylineMarking
                     if (opening < 0) offset = -offset;
                     if (Math.Abs(offset) >= length) return;
                     Line copyLine=baseLine.GetOffsetCurves(offset)[0] as Line;
-                    Drawing2.DrawingDatabase.AddToCurrentSpace(copyLine);
+                    CadTools.DrawingDatabase.AddEntityToCurrentSpace(copyLine);
                     if (opening < 0) offset=-offset;
                 }
             }
@@ -300,7 +300,7 @@ namespace PolylineMarking
                 BlockTable blockTable = transaction.GetObject(database.BlockTableId, OpenMode.ForRead) as BlockTable;
                 if (!blockTable.Has(blockName))
                 {
-                    if (!Drawing2.DrawingDatabase.ImportBlock(blockName))
+                    if (!CadTools.DrawingDatabase.LoadBlockFile(blockName))
                         return;
                 }
                 Point3dCollection points = new Point3dCollection();
@@ -392,7 +392,7 @@ namespace PolylineMarking
                 BlockTable blockTable = transaction.GetObject(database.BlockTableId, OpenMode.ForRead) as BlockTable;
                 if (!blockTable.Has(blockName))
                 {
-                    if (!Drawing2.DrawingDatabase.ImportBlock(blockName))
+                    if (!CadTools.DrawingDatabase.LoadBlockFile(blockName))
                     {
                         // Committing here closes the transaction cleanly even when the block
                         // cannot be imported.
@@ -416,7 +416,7 @@ namespace PolylineMarking
             {
                 Point3d point = Tools.GetXX.PickPoint(ProtectionGuard.DecodeBase64Text("uXA6AA=="));
                 if (point == Tools.GetXX.Pcancer) return;
-                PlotSettings.CommandRunner.SendCommand(false,
+                PlotSettings.CommandRunner.RunCommand(false,
                 ProtectionGuard.DecodeBase64Text("LQBpAG4AcwBlAHIAdAA="), blockName, point, LayerMapper.UnitFactor, LayerMapper.UnitFactor, LayerMapper.BaseOffset+ProtectionGuard.DecodeBase64Text("cgA="));
                 
             }
@@ -432,7 +432,7 @@ namespace PolylineMarking
                 BlockTable blockTable = transaction.GetObject(database.BlockTableId, OpenMode.ForRead) as BlockTable;
                 if (!blockTable.Has(blockName))
                 {
-                    if (!Drawing2.DrawingDatabase.ImportBlock(blockName))
+                    if (!CadTools.DrawingDatabase.LoadBlockFile(blockName))
                         return;
                 }
                 // The block sits at the elevation as its Z value. The texts and underline stay at
@@ -489,7 +489,7 @@ namespace PolylineMarking
             {
                 // Only this mode moves geometry, scaling around the origin. Other modes adjust
                 // just the sizes that follow.
-                Drawing2.DrawingDatabase.ScaleAround(ids, new Point3d(0, 0, 0), ratio);
+                CadTools.DrawingDatabase.ScaleEntities(ids, new Point3d(0, 0, 0), ratio);
             }
             Database database = HostApplicationServices.WorkingDatabase;
             Transaction transaction = database.TransactionManager.StartTransaction();
@@ -575,7 +575,7 @@ namespace PolylineMarking
                 // The elevation is parsed back from the formatted text, so the point's Z matches
                 // the attribute value shown.
                 point = new Point3d(point.X, point.Y, double.Parse(elevationText));
-                Drawing2.DrawingDatabase.InsertBlockWithAttribute(ProtectionGuard.DecodeBase64Text("ZwBjAGQA"), ProtectionGuard.DecodeBase64Text("ZwBjADIAMAAwAA=="), point, new Scale3d(LayerMapper.UnitFactor, LayerMapper.UnitFactor, 1), LayerMapper.BaseOffset, ProtectionGuard.DecodeBase64Text("SABlAGkAZwBoAHQA"), elevationText);
+                CadTools.DrawingDatabase.InsertBlockWithAttribute(ProtectionGuard.DecodeBase64Text("ZwBjAGQA"), ProtectionGuard.DecodeBase64Text("ZwBjADIAMAAwAA=="), point, new Scale3d(LayerMapper.UnitFactor, LayerMapper.UnitFactor, 1), LayerMapper.BaseOffset, ProtectionGuard.DecodeBase64Text("SABlAGkAZwBoAHQA"), elevationText);
                 point = Tools.GetXX.PickPoint(ProtectionGuard.DecodeBase64Text("CZDpYrlw"));
             }
             

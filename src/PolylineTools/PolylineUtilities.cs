@@ -62,10 +62,10 @@ namespace PolylineTools
             }
             // The new polyline is added before the source is erased, so the source id is still
             // valid while it is being read.
-            Drawing2.DrawingDatabase.AlignAddedToModelSpace(pl);//加入到数据库
+            CadTools.DrawingDatabase.AddEntityToCurrentSpace(pl);//加入到数据库
 
             //删除原多段线
-            Drawing2.DrawingDatabase.DeleteDBOject(e);
+            CadTools.DrawingDatabase.EraseEntity(e);
             return pl;
         }
 
@@ -179,7 +179,7 @@ namespace PolylineTools
             // the name rather than adding to it.
             arrayTpVal[0] = new TypedValue((int)DxfCode.Text, strName); //扩展数据
             rb = new ResultBuffer(arrayTpVal);
-            Drawing2.DrawingDatabase.SetXdataOnEntity(e.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), rb);//调用SetXdataOnEntity实体附加扩展数据
+            CadTools.DrawingDatabase.SetExtensionRecord(e.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), rb);//调用SetXdataOnEntity实体附加扩展数据
 
         }
 
@@ -197,7 +197,7 @@ namespace PolylineTools
             // The erase is committed before the new entity is added to model space.
             tr.Commit();
 
-            Drawing2.DrawingDatabase.AlignAddedToModelSpace(pl);
+            CadTools.DrawingDatabase.AddEntityToCurrentSpace(pl);
             return pl;
         }
 

@@ -11,15 +11,15 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.Runtime;
 
 using CornerTypes;
-using Dialogs;
+using TableExport;
 using DoubleTypes;
-using Drawing2;
+using CadTools;
 using LayerMapping;
 using OffsetDrafting;
 using PlotSettings;
 using PolylineTools;
 using Protection;
-using Selection;
+using Selection2;
 
 namespace ProfilePlot
 {
@@ -212,7 +212,7 @@ namespace ProfilePlot
             EntitySelector getObjectUtil = new EntitySelector();
             ObjectId[] blockIds;
 
-            blockIds = getObjectUtil.SelectCrossingPolygon(ptCollect, selectFilter);
+            blockIds = getObjectUtil.SelectCrossingPolygonObjectIds(ptCollect, selectFilter);
 
             // A null selection aborts the whole build, so profile is left unchanged.
             if (blockIds == null)
@@ -222,7 +222,7 @@ namespace ProfilePlot
 
             foreach (ObjectId itemId in blockIds)
             {
-                BlockReference blkrefItem = DrawingDatabase.GetObject(itemId) as BlockReference;
+                BlockReference blkrefItem = DrawingDatabase.GetEntity(itemId) as BlockReference;
 
                 Point3d closestPoint = boundary.GetClosestPointTo(blkrefItem.Position, true);
 
@@ -242,7 +242,7 @@ namespace ProfilePlot
                 // double, or double.Parse throws and the build stops.
                 if (blkrefItem.AttributeCollection.Count == 1 && blkrefItem.AttributeCollection[0].IsErased == false)
                 {
-                    AttributeReference attrRef = DrawingDatabase.GetObject(blkrefItem.AttributeCollection[0]) as AttributeReference;
+                    AttributeReference attrRef = DrawingDatabase.GetEntity(blkrefItem.AttributeCollection[0]) as AttributeReference;
                     temporaryValue.Y = double.Parse(attrRef.TextString);
                 }
                 else
@@ -299,7 +299,7 @@ namespace ProfilePlot
             if (saveChoice == 1.0)
             {
                 FileDialogHelper dialog = new FileDialogHelper();
-                string fileName = dialog.ShowSaveDialog(ProtectionGuard.DecodeBase64Text("UwBhAHYAZQA="), ProtectionGuard.DecodeBase64Text("dAB4AHQAOwBkAGEAdAA7ACoA"));
+                string fileName = dialog.PromptForFilePath(ProtectionGuard.DecodeBase64Text("UwBhAHYAZQA="), ProtectionGuard.DecodeBase64Text("dAB4AHQAOwBkAGEAdAA7ACoA"));
                 if (fileName != "")
                     File.Copy(ProtectionGuard.DecodeBase64Text("YwA6AFwAaABhAG8ALgB0AHgAdAA="), fileName, true);
             }
@@ -709,14 +709,14 @@ namespace ProfilePlot
                         ratioText.TextString = ProtectionGuard.DecodeBase64Text("KmoRVNRri086XCAAMQA6AA==") + distanceScale.ToString(ProtectionGuard.DecodeBase64Text("MAA="));
                         ratioText.Height = 3.0 * LayerMapper.UnitFactor;
                         ratioText.WidthFactor = 0.8;
-                        DrawingDatabase.AddEntity(ratioText);
+                        DrawingDatabase.AddEntityToCurrentSpace(ratioText);
 
                         DBText scaleText = new DBText();
                         scaleText.Position = new Point3d(insertPoint.X + labelPositions[index, 0] * LayerMapper.UnitFactor, insertPoint.Y + labelPositions[index, 1] * LayerMapper.UnitFactor + 4.0 * LayerMapper.UnitFactor, 0.0);
                         scaleText.TextString = ProtectionGuard.DecodeBase64Text("tX4RVNRri086XCAAMQA6AA==") + valueScale.ToString();
                         scaleText.Height = 3.0 * LayerMapper.UnitFactor;
                         scaleText.WidthFactor = 0.8;
-                        DrawingDatabase.AddEntity(scaleText);
+                        DrawingDatabase.AddEntityToCurrentSpace(scaleText);
                         break;
 
                     case LabelKind.HundredTicks:
@@ -750,7 +750,7 @@ namespace ProfilePlot
                             ProtectionGuard.DecodeBase64Text("IF8="));
                         pageText.Height = 3.0 * LayerMapper.UnitFactor;
                         pageText.WidthFactor = 0.8;
-                        DrawingDatabase.AddEntity(pageText);
+                        DrawingDatabase.AddEntityToCurrentSpace(pageText);
                         break;
                 }
             }
@@ -795,12 +795,12 @@ namespace ProfilePlot
                     + ((kilometers - (int)kilometers) * 1000.0).ToString(ProtectionGuard.DecodeBase64Text("MAAuADAAMAA="));
                 text.WidthFactor = 0.8;
                 text.Position = new Point3d(insertPoint.X + posX + offset - 0.5, insertPoint.Y + posY + 0.5, 0.0);
-                DrawingDatabase.AddEntity(text);
+                DrawingDatabase.AddEntityToCurrentSpace(text);
 
                 Line tick = new Line();
                 tick.StartPoint = new Point3d(insertPoint.X + posX + offset, insertPoint.Y + posY, 0.0);
                 tick.EndPoint = new Point3d(tick.StartPoint.X, tick.StartPoint.Y + 4.0 * LayerMapper.UnitFactor, 0.0);
-                DrawingDatabase.AddEntity(tick);
+                DrawingDatabase.AddEntityToCurrentSpace(tick);
 
                 index++;
                 // Stops early if lastIndex reaches the final point, so index never passes the
@@ -830,12 +830,12 @@ namespace ProfilePlot
                 text.TextString = profile[index].Y.ToString(ProtectionGuard.DecodeBase64Text("MAAuADAAMAA="));
                 text.WidthFactor = 0.8;
                 text.Position = new Point3d(insertPoint.X + posX + offset - 0.5, insertPoint.Y + posY + 0.5, 0.0);
-                DrawingDatabase.AddEntity(text);
+                DrawingDatabase.AddEntityToCurrentSpace(text);
 
                 Line tick = new Line();
                 tick.StartPoint = new Point3d(insertPoint.X + posX + offset, insertPoint.Y + posY, 0.0);
                 tick.EndPoint = new Point3d(tick.StartPoint.X, tick.StartPoint.Y + 4.0 * LayerMapper.UnitFactor, 0.0);
-                DrawingDatabase.AddEntity(tick);
+                DrawingDatabase.AddEntityToCurrentSpace(tick);
 
                 index++;
                 if (index >= profile.Length)
@@ -889,13 +889,13 @@ namespace ProfilePlot
                     nameText.AlignmentPoint = nameText.Position;
 
                     angleText.Height = nameText.Height = textHeight;
-                    DrawingDatabase.AddEntity(angleText);
-                    DrawingDatabase.AddEntity(nameText);
+                    DrawingDatabase.AddEntityToCurrentSpace(angleText);
+                    DrawingDatabase.AddEntityToCurrentSpace(nameText);
 
                     Line marker = new Line();
                     marker.StartPoint = new Point3d(textPoint.X, insertPoint.Y + posY + 10.0 * LayerMapper.UnitFactor, 0.0);
                     marker.EndPoint = new Point3d(textPoint.X, insertPoint.Y + posY + 6.0 * LayerMapper.UnitFactor, 0.0);
-                    DrawingDatabase.AddEntity(marker);
+                    DrawingDatabase.AddEntityToCurrentSpace(marker);
                 }
             }
         }
@@ -926,7 +926,7 @@ namespace ProfilePlot
             Line axis = new Line();
             axis.StartPoint = new Point3d(insertPoint.X + posX - axisOffset, insertPoint.Y + posY - bandHeight / 2.0, 0.0);
             axis.EndPoint = new Point3d(axis.StartPoint.X, axis.StartPoint.Y + bandHeight, 0.0);
-            DrawingDatabase.AddEntity(axis);
+            DrawingDatabase.AddEntityToCurrentSpace(axis);
 
             double tickOffset = 5.0 * LayerMapper.UnitFactor;
             while (tickOffset < bandHeight)
@@ -947,10 +947,10 @@ namespace ProfilePlot
                     text.Position = new Point3d(tick.EndPoint.X - 1.0, tick.EndPoint.Y - 1.0, 0.0);
                     text.HorizontalMode = TextHorizontalMode.TextRight;
                     text.AlignmentPoint = text.Position;
-                    DrawingDatabase.AddEntity(text);
+                    DrawingDatabase.AddEntityToCurrentSpace(text);
                 }
 
-                DrawingDatabase.AddEntity(tick);
+                DrawingDatabase.AddEntityToCurrentSpace(tick);
                 tickOffset += 5.0 * LayerMapper.UnitFactor;
             }
 
@@ -966,7 +966,7 @@ namespace ProfilePlot
                 tickValue++;
             }
 
-            DrawingDatabase.AddEntity(curve);
+            DrawingDatabase.AddEntityToCurrentSpace(curve);
         }
 
         /// <summary>
@@ -1002,10 +1002,10 @@ namespace ProfilePlot
             Point3d targetPoint = new Point3d(insertPoint.X + posX, insertPoint.Y + posY, 0.0);
 
             OffsetDrawer drawer = new OffsetDrawer();
-            drawer.StartOffset = axisOffset * LayerMapper.UnitFactor;
+            drawer.ExtendDistance = axisOffset * LayerMapper.UnitFactor;
             // Only the first page keeps the axis offset at the start of the plan strip.
             if (currentPage > 1.0)
-                drawer.StartOffset = 0.0;
+                drawer.ExtendDistance = 0.0;
 
             if (useCurveStyle)
                 drawer.DrawOffsetSegment(ProtectionGuard.DecodeBase64Text("WABDAGwAaQBwAA=="), path, startPoint, endPoint, stripHeight, targetPoint);
@@ -1039,12 +1039,12 @@ namespace ProfilePlot
                 text.TextString = length.ToString(ProtectionGuard.DecodeBase64Text("MAAuADAA"));
                 text.WidthFactor = 0.8;
                 text.Position = new Point3d(insertPoint.X + posX + offset + length * distanceFactor / 2.0 + text.Height / 2.0, insertPoint.Y + posY + 1.0 * LayerMapper.UnitFactor, 0.0);
-                DrawingDatabase.AddEntity(text);
+                DrawingDatabase.AddEntityToCurrentSpace(text);
 
                 Line tick = new Line();
                 tick.StartPoint = new Point3d(insertPoint.X + posX + offset, insertPoint.Y + posY, 0.0);
                 tick.EndPoint = new Point3d(tick.StartPoint.X, tick.StartPoint.Y + 10.0 * LayerMapper.UnitFactor, 0.0);
-                DrawingDatabase.AddEntity(tick);
+                DrawingDatabase.AddEntityToCurrentSpace(tick);
 
                 index++;
                 offset = profile[index].X - startDistance;
@@ -1058,7 +1058,7 @@ namespace ProfilePlot
             offset = (profile[lastIndex].X - startDistance) * distanceFactor;
             lastTick.StartPoint = new Point3d(insertPoint.X + posX + offset, insertPoint.Y + posY, 0.0);
             lastTick.EndPoint = new Point3d(lastTick.StartPoint.X, lastTick.StartPoint.Y + 10.0 * LayerMapper.UnitFactor, 0.0);
-            DrawingDatabase.AddEntity(lastTick);
+            DrawingDatabase.AddEntityToCurrentSpace(lastTick);
         }
 
         private void DrawHundredTicks(double posX, double posY, double textHeight)
@@ -1097,7 +1097,7 @@ namespace ProfilePlot
                     text.Height = textHeight;
                     text.TextString = number.ToString(ProtectionGuard.DecodeBase64Text("MAA="));
                     text.Position = new Point3d(insertPoint.X + posX + offset + 1.0 * LayerMapper.UnitFactor, insertPoint.Y + posY + 1.0 * LayerMapper.UnitFactor, 0.0);
-                    DrawingDatabase.AddEntity(text);
+                    DrawingDatabase.AddEntityToCurrentSpace(text);
                 }
 
                 if (number == 10)
@@ -1106,7 +1106,7 @@ namespace ProfilePlot
                 Line tick = new Line();
                 tick.StartPoint = new Point3d(insertPoint.X + posX + offset, insertPoint.Y + posY, 0.0);
                 tick.EndPoint = new Point3d(tick.StartPoint.X, tick.StartPoint.Y + 10.0 * LayerMapper.UnitFactor, 0.0);
-                DrawingDatabase.AddEntity(tick);
+                DrawingDatabase.AddEntityToCurrentSpace(tick);
 
                 number++;
                 offset += 100.0 * distanceFactor;
@@ -1147,7 +1147,7 @@ namespace ProfilePlot
                     text.Height = textHeight;
                     text.TextString = kilometer.ToString(ProtectionGuard.DecodeBase64Text("MAA="));
                     text.Position = new Point3d(markPoint.X + 3.0 * LayerMapper.UnitFactor, markPoint.Y, 0.0);
-                    DrawingDatabase.AddEntity(text);
+                    DrawingDatabase.AddEntityToCurrentSpace(text);
                 }
 
                 kilometer++;
@@ -1202,7 +1202,7 @@ namespace ProfilePlot
             else
                 symbol.AddVertexAt(symbol.NumberOfVertices, new Point2d(insertPoint.X + posX + (profile[lastIndex].X - startDistance) * distanceFactor, insertPoint.Y + posY), 0.0, width, width);
 
-            DrawingDatabase.AddEntity(symbol);
+            DrawingDatabase.AddEntityToCurrentSpace(symbol);
         }
 
         /// <summary>
@@ -1220,7 +1220,7 @@ namespace ProfilePlot
                 row.StartPoint = new Point3d(insertPoint.X + posX, insertPoint.Y + posY - bandHeight / 2.0 + rowOffset, 0.0);
                 row.EndPoint = new Point3d(row.StartPoint.X + segmentLength, row.StartPoint.Y, 0.0);
                 row.Color = Color.FromColor(System.Drawing.Color.Blue);
-                DrawingDatabase.AddEntity(row);
+                DrawingDatabase.AddEntityToCurrentSpace(row);
 
                 rowOffset += 5.0 * LayerMapper.UnitFactor;
             }
@@ -1232,7 +1232,7 @@ namespace ProfilePlot
                 column.StartPoint = new Point3d(insertPoint.X + posX + columnOffset, insertPoint.Y + posY - bandHeight / 2.0, 0.0);
                 column.EndPoint = new Point3d(column.StartPoint.X, column.StartPoint.Y + bandHeight, 0.0);
                 column.Color = Color.FromColor(System.Drawing.Color.Blue);
-                DrawingDatabase.AddEntity(column);
+                DrawingDatabase.AddEntityToCurrentSpace(column);
 
                 columnOffset += 5.0 * LayerMapper.UnitFactor;
             }

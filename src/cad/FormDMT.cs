@@ -494,8 +494,8 @@ namespace cad
             geneDMT.Profile = geneDMT.BuildProfile( line_route, 1 );
             if( tmp == 2 )
             {
-                Dialogs.FileDialogHelper opfldlghj = new Dialogs.FileDialogHelper();
-                string tnamel = opfldlghj.GetFilePath( ProtectionGuard.DecodeBase64Text( "TwBwAGUAbgA=" ), ProtectionGuard.DecodeBase64Text( "dAB4AHQAOwBkAGEAdAA7ACoA" ) );
+                TableExport.FileDialogHelper opfldlghj = new TableExport.FileDialogHelper();
+                string tnamel = opfldlghj.PromptForFilePath( ProtectionGuard.DecodeBase64Text( "TwBwAGUAbgA=" ), ProtectionGuard.DecodeBase64Text( "dAB4AHQAOwBkAGEAdAA7ACoA" ) );
                 if( tnamel == "" )
                 {
                     this.Close();
@@ -532,8 +532,8 @@ namespace cad
         {
             if( radioButtonSaveToNew.Checked )
             {
-                Dialogs.FileDialogHelper Apol = new Dialogs.FileDialogHelper();
-                textBoxSavePath.Text = Apol.GetFilePath( ProtectionGuard.DecodeBase64Text( "UwBhAHYAZQA=" ), ProtectionGuard.DecodeBase64Text( "ZAB3AGcA" ) );
+                TableExport.FileDialogHelper Apol = new TableExport.FileDialogHelper();
+                textBoxSavePath.Text = Apol.PromptForFilePath( ProtectionGuard.DecodeBase64Text( "UwBhAHYAZQA=" ), ProtectionGuard.DecodeBase64Text( "ZAB3AGcA" ) );
             }
         }
 

@@ -79,7 +79,7 @@ namespace cad
                 {
                     // Any failure reading the element's stored data just means no tooltip for this
                     // pick.
-                    rb = Drawing2.DrawingDatabase.GetResultBuffer(paths[0].GetObjectIds()[0], Protection.ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="));
+                    rb = CadTools.DrawingDatabase.GetExtensionRecord(paths[0].GetObjectIds()[0], Protection.ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="));
                 }
                 catch
                 {

@@ -1,0 +1,25 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace cad.Tests
+{
+    /// <summary>Closes or drives the modal forms that open while an action runs, from Application.Idle.</summary>
+    static class Dialogs
+    {
+        /// <summary>Runs action; each modal form that opens is handed once to drive.</summary>
+        public static void Drive(Action action, Action<Form> drive)
+        {
+            var handled = new System.Collections.Generic.HashSet<Form>();
+            EventHandler idle = (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal && handled.Add(f)).ToList()) drive(f);
+            };
+            Application.Idle += idle;
+            try { action(); }
+            finally { Application.Idle -= idle; }
+        }
+
+        public static void CloseAll(Action action) { Drive(action, f => f.Close()); }
+    }
+}
