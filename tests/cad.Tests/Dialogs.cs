@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -21,5 +22,14 @@ namespace cad.Tests
         }
 
         public static void CloseAll(Action action) { Drive(action, f => f.Close()); }
+
+        /// <summary>Types the path into a file dialog's name box and accepts it.</summary>
+        public static void ChooseFile(Form f, string path)
+        {
+            Func<Control, IEnumerable<Control>> all = null;
+            all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all));
+            all(f).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+            ((Button)f.AcceptButton).PerformClick();
+        }
     }
 }

@@ -31,15 +31,6 @@ namespace cad.Tests
             Cad.Add(pl);
         }
 
-        /// <summary>Types the path into a file dialog's name box and accepts it.</summary>
-        static void Accept(Form f, string path)
-        {
-            Func<Control, IEnumerable<Control>> all = null;
-            all = c => new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(all));
-            all(f).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-            ((Button)f.AcceptButton).PerformClick();
-        }
-
         [Theory]
         [InlineData("uXANVCwAWAAsAFkALABIAA==", "1\n10,20,5\nA\n30,40.5\nB\n\n", "A,20.000,10.000,5.000", "B,40.500,30.000,0.000")]
         [InlineData("j173UywAWAAsAFkALABIAA==", "2\n10,20\n", "1,20.000,10.000,0.000", "2,40.500,30.000,0.000")]
@@ -57,7 +48,7 @@ namespace cad.Tests
             {
                 Cad.Run(answers + "1\n0,0\n", main.MakeXYZS);
                 output = Cad.Run("3\n,\n0,0\n", main.MakeXYZS);
-            }, f => Accept(f, copy));
+            }, f => Dialogs.ChooseFile(f, copy));
             string[] expected = { ProtectionGuard.DecodeBase64Text(header), line1, line2 };
             Assert.Equal(expected, File.ReadAllLines(ProtectionGuard.DecodeBase64Text("YwA6AFwAaABhAG8ALgB0AHgAdAA=")));
             Assert.Equal(expected, File.ReadAllLines(copy));
