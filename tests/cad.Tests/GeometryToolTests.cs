@@ -47,7 +47,7 @@ namespace cad.Tests
         }
 
         [Fact]
-        public void CutTrimsAlongSixRingsInsideAZoom()
+        public void CutRunsAlongTheEdgesOfSixRingsBetweenViewChanges()
         {
             Cad.Reset();
             Square(true);
@@ -83,7 +83,7 @@ namespace cad.Tests
             Assert.Single(Cad.ModelSpace());
         }
 
-        // W: the point at a D.MMSS angle from the back-direction (its azimuth) and a distance. The
+        // The angle-and-distance keyword: the point at a D.MMSS angle from the back-direction (its azimuth) and a distance. The
         // moving vertex is at the origin, the fixed one at (x, y); 180 and 10 go on straight to -2(x, y).
         [Theory]
         [InlineData(3, 4, 180, -6, -8)]
@@ -94,7 +94,7 @@ namespace cad.Tests
         [InlineData(-5, 0, 180, 10, 0)]
         [InlineData(0, 5, 90, 10, 0)]
         [InlineData(0, 5, 30.1530, 5.0390, 8.6376)]
-        public void JigWTurnsTheDmsAngleFromTheAzimuth(double x, double y, double dms, double ex, double ey)
+        public void JigAngleKeywordTurnsTheDmsAngleFromTheAzimuth(double x, double y, double dms, double ex, double ey)
         {
             Cad.Reset();
             PolylineDrawJig jig = new PolylineDrawJig(Matrix3d.Identity);
