@@ -126,11 +126,12 @@ namespace OffsetDrafting
                 PolylineTools.PolylineUtilities utilities = new PolylineTools.PolylineUtilities();
                 // Extend takes a curve parameter, and one segment spans one parameter unit.
                 // Dividing by the end segment's length turns the distance into parameters, e.g. 5
-                // over a 20-long segment gives -0.25 before the start.
+                // over a 20-long segment gives -0.25 before the start, or EndParam + 0.25 past
+                // the end.
                 double dist = utilities.Distance(path.GetPoint3dAt(0), path.GetPoint3dAt(1));
                 path.Extend(-extendDistance / dist);
                 dist = utilities.Distance(path.GetPoint3dAt(path.NumberOfVertices - 2), path.EndPoint);
-                path.Extend(extendDistance / dist);
+                path.Extend(path.EndParam + extendDistance / dist);
             }
             // The first strip starts extendDistance left of insp, so the extension added before
             // the path start lines up with insp.
