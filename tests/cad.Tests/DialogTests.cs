@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -12,7 +13,8 @@ namespace cad.Tests
 {
     public class DialogTests
     {
-        static void Set(Form f, string field, string text) { ((Control)f.Controls.Find(field, true)[0]).Text = text; }
+        /// <summary>The dialog's control held in the given field.</summary>
+        static Control Field(Form f, string field) { return (Control)f.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f); }
 
         /// <summary>Runs zd on a coordinate file of the given lines with block "pt"; returns the printed output.</summary>
         static string RunZd(params string[] lines)
@@ -25,7 +27,7 @@ namespace cad.Tests
             File.WriteAllLines(file, lines);
             return Cad.Run("", () => Dialogs.Drive(main.ZhanDian, f =>
             {
-                if (f is FormDrawPoint) { Set(f, "textBoxBlockName", "pt"); ((Button)f.Controls.Find("buttonDraw", true)[0]).PerformClick(); return; }
+                if (f is FormDrawPoint) { Field(f, "textBoxBlockName").Text = "pt"; ((Button)Field(f, "buttonDraw")).PerformClick(); return; }
                 // The open-file dialog: its file name box is the editable combo box.
                 f.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
                 ((Button)f.AcceptButton).PerformClick();
@@ -71,9 +73,9 @@ namespace cad.Tests
             // The route, then the two points (the second first, the first beside the route), then the insertion point.
             string output = Cad.Run("50,0\n100,50\n20,1\n0,-200\n", () => Dialogs.Drive(main.ShowLzDialog, f =>
             {
-                Set(f, "textBoxHalfWidth", "10");
-                Set(f, "textBoxExtend", "5");
-                ((Button)f.Controls.Find("buttonDraw", true)[0]).PerformClick();
+                Field(f, "textBoxHalfWidth").Text = "10";
+                Field(f, "textBoxExtend").Text = "5";
+                ((Button)Field(f, "buttonDraw")).PerformClick();
             }));
             // One frame a segment (80 and 50 long), end to end, each 5 longer at the route's ends than the 130-long base line.
             Assert.Equal(new[] { "-5,-190 80,-190 80,-210 -5,-210", "80,-190 135,-190 135,-210 80,-210", "0,-200 130,-200" },
