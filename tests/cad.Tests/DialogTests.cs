@@ -28,9 +28,7 @@ namespace cad.Tests
             return Cad.Run("", () => Dialogs.Drive(main.ZhanDian, f =>
             {
                 if (f is FormDrawPoint) { Field(f, "textBoxBlockName").Text = "pt"; ((Button)Field(f, "buttonDraw")).PerformClick(); return; }
-                // The open-file dialog: its file name box is the editable combo box.
-                f.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
-                ((Button)f.AcceptButton).PerformClick();
+                Dialogs.ChooseFile(f, file);
             }));
         }
 
