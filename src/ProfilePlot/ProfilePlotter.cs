@@ -549,12 +549,13 @@ namespace ProfilePlot
         {
             List<Point2d2> points = new List<Point2d2>();
             double nextBoundary = segmentLength + offset;
-            double step = segmentLength + offset;
+            double step = segmentLength;
             double gap = segmentGap;
 
             if (IsConvertedTo1000mmScalebValueSystem)
             {
-                nextBoundary = step = segmentLength * LayerMapper.ScaleFactor / 1000.0 + offset;
+                step = segmentLength * LayerMapper.ScaleFactor / 1000.0;
+                nextBoundary = step + offset;
                 gap = gap * LayerMapper.ScaleFactor / 1000.0;
             }
 
