@@ -78,14 +78,16 @@ namespace cad.Tests
                 "RwBvAG4AZwBMAGkAWgBoAHUAYQBuAGcA", "WgBoAGkAWABpAGEAbgBRAHUAWABpAGEAbgBaAGgAbwBuAGcARABpAGEAbgA=", "SgBpAGEAbgBKAHUA",
                 "WgBoAHUAYQBuAGcASABhAG8AWgBoAHUAYQBuAEoAaQBhAG8A", "VAB1AFoAaABpAFoAaABhAG4AZwBTAGgAdQA=" };
             File.WriteAllLines(Template, new[] { "test", kinds.Length.ToString() }.Concat(kinds.Select((k, i) => DecodeBase64Text(k) + ",10," + (i * 20))));
+            // After loading: the insertion point, then the vertex name prefix that the vertex-angle row asks for.
             try { Dmhz(main, Load + "0,-500\nJD\n", "button2", "button1"); }
             finally { File.WriteAllText(Template, shipped); }
             var ms = Cad.ModelSpace();
-            // The value curve (kind 3, at 10,60 below the insertion point) runs through the five profile points.
+            // The value curve (the fourth row, placed at 10,60 from the insertion point) runs through the five profile points.
             Polyline curve = ms.OfType<Polyline>().Single(p => p.NumberOfVertices == 5 && p.GetPoint2dAt(1).X == 60);
             Assert.Equal(new double[] { 10, 60, 160, 260, 310 }, Enumerable.Range(0, 5).Select(i => curve.GetPoint2dAt(i).X));
             Assert.Contains(ms.OfType<DBText>(), t => t.TextString == 12.5.ToString(DecodeBase64Text("MAAuADAAMAA=")));
         }
+
         /// <summary>A plotter holding the profile (0,10) (50,12.5) (150,14) (250,13) (300,20), pages 100 long.</summary>
         static ProfilePlotter Plotter()
         {
