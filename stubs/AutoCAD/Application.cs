@@ -31,14 +31,12 @@ namespace Autodesk.AutoCAD.Runtime
         public Exception(string message) : base(message) { }
     }
 
-    /// <summary>The progress bar of the status line; here it only counts.</summary>
+    /// <summary>The progress bar of the status line; there is no status line here.</summary>
     public class ProgressMeter : IDisposable
     {
-        public int Limit { get; private set; }
-        public int Position { get; private set; }
-        public void Start(string name) { Position = 0; }
-        public void SetLimit(int max) { Limit = max; }
-        public void MeterProgress() { Position++; }
+        public void Start(string name) { }
+        public void SetLimit(int max) { }
+        public void MeterProgress() { }
         public void Stop() { }
         public void Dispose() { }
     }

@@ -102,7 +102,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         readonly List<TypedValue> values = new List<TypedValue>();
         public ResultBuffer(params TypedValue[] values) { this.values.AddRange(values); }
-        public TypedValue[] AsArray() { return values.ToArray(); }
         public IEnumerator GetEnumerator() { return values.GetEnumerator(); }
         public void Dispose() { }
     }
@@ -155,7 +154,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) { return id.Db == null ? Fail() : id.Db.Open(id, openErased); }
         public void AddNewlyCreatedDBObject(DBObject obj, bool add) { }
         public void Commit() { }
-        public void Abort() { }
         public void Dispose() { }
         static DBObject Fail() { throw new Autodesk.AutoCAD.Runtime.Exception("eNullObjectId"); }
     }

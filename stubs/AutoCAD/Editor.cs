@@ -20,7 +20,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class KeywordCollection : List<string>
     {
-        public string Default { get; set; }
         public new void Add(string globalName) { base.Add(globalName); }
         internal string Match(string input) { return this.FirstOrDefault(k => string.Equals(k, input, StringComparison.OrdinalIgnoreCase)); }
     }
@@ -51,14 +50,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public class PromptDoubleOptions : PromptOptions
     {
         public PromptDoubleOptions(string message) : base(message) { }
-        public double DefaultValue { get; set; }
-        public bool UseDefaultValue { get; set; }
-    }
-
-    public class PromptStringOptions : PromptOptions
-    {
-        public PromptStringOptions(string message) : base(message) { }
-        public bool AllowSpaces { get; set; }
     }
 
     public class PromptKeywordOptions : PromptOptions
@@ -97,9 +88,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class PromptEntityResult : PromptResult
     {
-        internal PromptEntityResult(PromptStatus status, ObjectId id, Point3d picked) : base(status, "") { ObjectId = id; PickedPoint = picked; }
+        internal PromptEntityResult(PromptStatus status, ObjectId id) : base(status, "") { ObjectId = id; }
         public ObjectId ObjectId { get; private set; }
-        public Point3d PickedPoint { get; private set; }
     }
 
     public class SelectionSet
@@ -126,7 +116,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         readonly TypedValue[] values;
         public SelectionFilter(TypedValue[] values) { this.values = values; }
-        public TypedValue[] GetFilter() { return values; }
 
         internal bool Accepts(Entity e)
         {
@@ -150,8 +139,7 @@ namespace Autodesk.AutoCAD.EditorInput
     public class InputPointContext
     {
         readonly FullSubentityPath[] picked;
-        internal InputPointContext(Point3d point, FullSubentityPath[] picked) { RawPoint = point; this.picked = picked; ToolTipText = ""; }
-        public Point3d RawPoint { get; private set; }
+        internal InputPointContext(FullSubentityPath[] picked) { this.picked = picked; ToolTipText = ""; }
         public string ToolTipText { get; internal set; }
         public FullSubentityPath[] GetPickedEntities() { return picked; }
     }
@@ -177,7 +165,7 @@ namespace Autodesk.AutoCAD.EditorInput
         internal PromptPointResult Last { get; private set; }
         public PromptPointResult AcquirePoint(JigPromptPointOptions options)
         {
-            Last = editor.ReadPoint(options, false, new Point3d());
+            Last = editor.ReadPoint(options);
             return Last;
         }
     }
@@ -238,22 +226,22 @@ namespace Autodesk.AutoCAD.EditorInput
             return true;
         }
 
-        internal PromptPointResult ReadPoint(PromptOptions options, bool allowNone, Point3d none)
+        internal PromptPointResult ReadPoint(PromptOptions options)
         {
             while (true)
             {
                 string line = ReadLine(options.Message);
                 Point3d p;
-                if (line == null) return new PromptPointResult(PromptStatus.Cancel, null, none);
-                if (line == "") return new PromptPointResult(PromptStatus.None, "", none);
+                if (line == null) return new PromptPointResult(PromptStatus.Cancel, null, new Point3d());
+                if (line == "") return new PromptPointResult(PromptStatus.None, "", new Point3d());
                 string keyword = options.Keywords.Match(line);
-                if (keyword != null) return new PromptPointResult(PromptStatus.Keyword, keyword, none);
+                if (keyword != null) return new PromptPointResult(PromptStatus.Keyword, keyword, new Point3d());
                 if (TryParsePoint(line, out p)) return new PromptPointResult(PromptStatus.OK, line, p);
                 Console.WriteLine("Invalid point.");
             }
         }
 
-        public PromptPointResult GetPoint(PromptPointOptions options) { return ReadPoint(options, options.AllowNone, new Point3d()); }
+        public PromptPointResult GetPoint(PromptPointOptions options) { return ReadPoint(options); }
         public PromptPointResult GetPoint(string message) { return GetPoint(new PromptPointOptions(message)); }
 
         public PromptDoubleResult GetDouble(PromptDoubleOptions options)
@@ -263,8 +251,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 string line = ReadLine(options.Message);
                 double v;
                 if (line == null) return new PromptDoubleResult(PromptStatus.Cancel, null, 0);
-                if (line == "")
-                    return options.UseDefaultValue ? new PromptDoubleResult(PromptStatus.OK, "", options.DefaultValue) : new PromptDoubleResult(PromptStatus.None, "", 0);
+                if (line == "") return new PromptDoubleResult(PromptStatus.None, "", 0);
                 string keyword = options.Keywords.Match(line);
                 if (keyword != null) return new PromptDoubleResult(PromptStatus.Keyword, keyword, 0);
                 if (double.TryParse(line, NumberStyles.Float, CultureInfo.InvariantCulture, out v)) return new PromptDoubleResult(PromptStatus.OK, line, v);
@@ -273,12 +260,11 @@ namespace Autodesk.AutoCAD.EditorInput
         }
         public PromptDoubleResult GetDouble(string message) { return GetDouble(new PromptDoubleOptions(message)); }
 
-        public PromptResult GetString(PromptStringOptions options)
+        public PromptResult GetString(string message)
         {
-            string line = ReadLine(options.Message);
+            string line = ReadLine(message);
             return line == null ? new PromptResult(PromptStatus.Cancel, "") : new PromptResult(PromptStatus.OK, line);
         }
-        public PromptResult GetString(string message) { return GetString(new PromptStringOptions(message)); }
 
         public PromptResult GetKeywords(PromptKeywordOptions options)
         {
@@ -286,8 +272,7 @@ namespace Autodesk.AutoCAD.EditorInput
             {
                 string line = ReadLine(options.Message);
                 if (line == null) return new PromptResult(PromptStatus.Cancel, "");
-                if (line == "")
-                    return options.Keywords.Default != null ? new PromptResult(PromptStatus.OK, options.Keywords.Default) : new PromptResult(PromptStatus.None, "");
+                if (line == "") return new PromptResult(PromptStatus.None, "");
                 string keyword = options.Keywords.Match(line);
                 if (keyword != null) return new PromptResult(PromptStatus.OK, keyword);
                 Console.WriteLine("Invalid option keyword.");
@@ -313,10 +298,10 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             while (true)
             {
-                PromptPointResult r = ReadPoint(options, false, new Point3d());
-                if (r.Status != PromptStatus.OK) return new PromptEntityResult(r.Status, ObjectId.Null, r.Value);
+                PromptPointResult r = ReadPoint(options);
+                if (r.Status != PromptStatus.OK) return new PromptEntityResult(r.Status, ObjectId.Null);
                 ObjectId[] ids = EntitiesAt(r.Value);
-                if (ids.Length > 0) return new PromptEntityResult(PromptStatus.OK, ids[0], r.Value);
+                if (ids.Length > 0) return new PromptEntityResult(PromptStatus.OK, ids[0]);
                 Console.WriteLine("Nothing selected.");
             }
         }
@@ -397,7 +382,7 @@ namespace Autodesk.AutoCAD.EditorInput
         /// <summary>Moves the cursor to point: raises PointMonitor with the entities under it; returns the tooltip text.</summary>
         public string MoveCursor(Point3d point)
         {
-            InputPointContext context = new InputPointContext(point, EntitiesAt(point).Select(id => new FullSubentityPath(new[] { id })).ToArray());
+            InputPointContext context = new InputPointContext(EntitiesAt(point).Select(id => new FullSubentityPath(new[] { id })).ToArray());
             if (PointMonitor != null) PointMonitor(this, new PointMonitorEventArgs(context));
             return context.ToolTipText;
         }

@@ -12,7 +12,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double X, Y;
         public Point2d(double x, double y) { X = x; Y = y; }
         public double this[int i] { get { return i == 0 ? X : Y; } }
-        public double GetDistanceTo(Point2d p) { return Math.Sqrt((p.X - X) * (p.X - X) + (p.Y - Y) * (p.Y - Y)); }
         public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "{0},{1}", X, Y); }
     }
 
@@ -129,12 +128,10 @@ namespace Autodesk.AutoCAD.Geometry
             double d = 2 * (ax * (by - cy) + bx * (cy - ay) + cx * (ay - by));
             double ux = ((ax * ax + ay * ay) * (by - cy) + (bx * bx + by * by) * (cy - ay) + (cx * cx + cy * cy) * (ay - by)) / d;
             double uy = ((ax * ax + ay * ay) * (cx - bx) + (bx * bx + by * by) * (ax - cx) + (cx * cx + cy * cy) * (bx - ax)) / d;
-            Center = new Point3d(ux, uy, 0);
             Radius = Math.Sqrt((ax - ux) * (ax - ux) + (ay - uy) * (ay - uy));
             StartAngle = Math.Atan2(ay - uy, ax - ux);
             EndAngle = Math.Atan2(cy - uy, cx - ux);
         }
-        public Point3d Center { get; private set; }
         public double Radius { get; private set; }
         public double StartAngle { get; private set; }
         public double EndAngle { get; private set; }
