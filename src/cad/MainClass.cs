@@ -1061,15 +1061,15 @@ namespace cad
                     foreach (ObjectId id in brs)
                     {
                         BlockReference br = DrawingDatabase.GetEntity(id) as BlockReference;
-                        // The name is compared case-sensitively. Only the first attribute is
-                        // erased, and the block itself remains.
-                        if (br.Name == ProtectionGuard.DecodeBase64Text("RwBDADIAMAAwAA==")) br.AttributeCollection[0].GetObject(OpenMode.ForWrite).Erase();
+                        // The name is compared ignoring case, as block names are. Only the
+                        // first attribute is erased, and the block itself remains.
+                        if (string.Equals(br.Name, ProtectionGuard.DecodeBase64Text("RwBDADIAMAAwAA=="), StringComparison.OrdinalIgnoreCase)) br.AttributeCollection[0].GetObject(OpenMode.ForWrite).Erase();
                     }
                 if (brs == null)
                 {
                     var br = Tools.GetXX.PickEntity(ProtectionGuard.DecodeBase64Text("CgAJkOli2JoLerlwLgAuAA=="), typeof(BlockReference), null) as BlockReference;
                     if (br == null) return;
-                    if (br.Name == ProtectionGuard.DecodeBase64Text("RwBDADIAMAAwAA==")) br.AttributeCollection[0].GetObject(OpenMode.ForWrite).Erase();
+                    if (string.Equals(br.Name, ProtectionGuard.DecodeBase64Text("RwBDADIAMAAwAA=="), StringComparison.OrdinalIgnoreCase)) br.AttributeCollection[0].GetObject(OpenMode.ForWrite).Erase();
                 }
                 trans.Commit();
             }
