@@ -145,7 +145,7 @@ namespace cad.Tests
             MainClass main = Start();
             Line line = Cad.Add(new Line(new Point3d(0, 0, 0), new Point3d(10, 0, 0)));
             Cad.Run("5,0\nroad\n5,0\nriver\n", () => { main.setname(); main.setname(); });
-            TypedValue[] record = CadTools.DrawingDatabase.GetExtensionRecord(line.ObjectId, Hidden("RQBuAHQAaQB0AHkATgBhAG0AZQA=")).AsArray();
+            var record = CadTools.DrawingDatabase.GetExtensionRecord(line.ObjectId, Hidden("RQBuAHQAaQB0AHkATgBhAG0AZQA=")).Cast<TypedValue>();
             Assert.Equal("road", record.Single().Value);
         }
 
