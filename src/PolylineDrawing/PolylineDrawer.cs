@@ -589,8 +589,7 @@ namespace PolylineDrawing
         }
 
         /// <summary>
-        /// Splits the value into its whole part, the next two decimal digits and the remaining
-        /// fraction, then converts the sum degrees + minutes/100 + seconds/10000 to radians.
+        /// Reads D.MMSS: 30.1530 means 30° 15' 30", as PolylineDrawJig.DmsToRadians does.
         /// </summary>
         public double DmsToRadians(double value)
         {
@@ -598,8 +597,8 @@ namespace PolylineDrawing
             double radians = 0.0;
             degrees = System.Math.Truncate(value);
             minutes = System.Math.Truncate(((value - degrees) * 100.0));
-            seconds = ((value - degrees) * 100.0) - minutes;
-            radians = (degrees + (minutes / 100.0) + (seconds / 10000.0)) * System.Math.PI / 180;
+            seconds = (((value - degrees) * 100.0) - minutes) * 100.0;
+            radians = (degrees + (minutes / 60.0) + (seconds / 3600.0)) * System.Math.PI / 180;
             return radians;
         }
 
