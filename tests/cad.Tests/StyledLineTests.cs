@@ -39,7 +39,7 @@ namespace cad.Tests
         static string Role(Entity e)
         {
             ResultBuffer rb = CadTools.DrawingDatabase.GetExtensionRecord(e.ObjectId, D("RQBuAHQAaQB0AHkATgBhAG0AZQA="));
-            return rb == null ? null : (string)rb.AsArray()[0].Value;
+            return rb == null ? null : (string)rb.Cast<TypedValue>().First().Value;
         }
 
         static string Verts(Polyline pl)
