@@ -15,14 +15,6 @@ namespace cad.Tests
     /// <summary>The first command of a document, the commands behind the licence check, the COM commands.</summary>
     public class BoundaryTests
     {
-        static Polyline Square(double x)
-        {
-            Polyline pl = new Polyline();
-            foreach (Point2d p in new[] { new Point2d(x, 0), new Point2d(x + 10, 0), new Point2d(x + 10, 10), new Point2d(x, 10) })
-                pl.AddVertexAt(pl.NumberOfVertices, p, 0, 0, 0);
-            return Cad.Add(pl);
-        }
-
         [Fact]
         public void TheFirstCommandShowsTheWelcomeDialogThatAClickClosesAndSetsTheRefusedValues()
         {
@@ -76,8 +68,8 @@ namespace cad.Tests
         {
             Cad.Reset();
             MainClass main = Cad.NewMainClass();
-            Square(0);
-            Square(10);
+            Cad.Add(Cad.Pline(0, 0, 10, 0, 10, 10, 0, 10));
+            Cad.Add(Cad.Pline(10, 0, 20, 0, 20, 10, 10, 10));
             Cad.Run("5,0\n5,0\n15,0\n\n", () => { main.PlAddPoint(); main.JoinPl(); });
             Assert.Equal("", Cad.Unread);
             Assert.Equal(new[] { 4, 4 }, Cad.ModelSpace().OfType<Polyline>().Select(p => p.NumberOfVertices));
@@ -88,7 +80,7 @@ namespace cad.Tests
         {
             Cad.Reset();
             MainClass main = Cad.NewMainClass();
-            Square(0);
+            Cad.Add(Cad.Pline(0, 0, 10, 0, 10, 10, 0, 10));
             string file = Path.GetFullPath("savewindow.dwg");
             File.Delete(file);
             bool asked = false;

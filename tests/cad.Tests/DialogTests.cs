@@ -7,7 +7,6 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Xunit;
-using Code = Protection.ProtectionGuard;
 
 namespace cad.Tests
 {
@@ -21,8 +20,7 @@ namespace cad.Tests
         {
             MainClass main = Cad.NewMainClass();
             LayerMapping.LayerMapper.UnitFactor = 1;
-            using (Transaction tr = Cad.Db.TransactionManager.StartTransaction())
-                ((BlockTable)tr.GetObject(Cad.Db.BlockTableId, OpenMode.ForWrite)).Add(new BlockTableRecord { Name = "pt" });
+            Cad.AddRecord(Cad.Db.BlockTableId, new BlockTableRecord { Name = "pt" });
             string file = Path.Combine(Path.GetTempPath(), "zd.txt");
             File.WriteAllLines(file, lines);
             return Cad.Run("", () => Dialogs.Drive(main.ZhanDian, f =>
@@ -36,13 +34,13 @@ namespace cad.Tests
         public void ZdPlotsEachPointOfTheFileAsALabelledBlock()
         {
             Cad.Reset();
-            Application.SetSystemVariable(Code.DecodeBase64Text("VQBTAEUAUgBJADQA"), 1);
+            Application.SetSystemVariable(Cad.Hidden("VQBTAEUAUgBJADQA"), 1);
             LayerMapping.LayerMapper.ScaleFactor = 500;
             RunZd("header", "P1,100.000,50.000,5.000", "P2,10,20,-1.5");
             BlockReference[] blocks = Cad.ModelSpace().OfType<BlockReference>().ToArray();
             // X is north and Y east, both written times ScaleFactor/1000.
             Assert.Equal(new[] { new Point3d(100, 200, 5), new Point3d(40, 20, -1.5) }, blocks.Select(b => b.Position));
-            Assert.All(blocks, b => Assert.Equal(Code.DecodeBase64Text("awB6AGQA"), b.Layer));
+            Assert.All(blocks, b => Assert.Equal(Cad.Hidden("awB6AGQA"), b.Layer));
             Assert.Equal(new[] { "P1", "5.000", "P2", "-1.500" }, Cad.ModelSpace().OfType<DBText>().Select(t => t.TextString));
         }
 
@@ -80,7 +78,7 @@ namespace cad.Tests
                 Cad.ModelSpace().OfType<Polyline>().Skip(1).Select(p => string.Join(" ", Enumerable.Range(0, p.NumberOfVertices).Select(i => p.GetPoint2dAt(i)))));
             Assert.Equal(new Point3d(30, -195, 0), Cad.ModelSpace().OfType<DBText>().Last().Position);
             Assert.True(route.Visible);
-            Assert.Contains("Command: " + Code.DecodeBase64Text("ZAByAGEAdwBvAHIAZABlAHIA"), output);
+            Assert.Contains("Command: " + Cad.Hidden("ZAByAGEAdwBvAHIAZABlAHIA"), output);
         }
     }
 }

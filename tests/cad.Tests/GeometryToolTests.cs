@@ -7,7 +7,6 @@ using Autodesk.AutoCAD.Geometry;
 using PolylineJigs;
 using Xunit;
 using AcadHost = Autodesk.AutoCAD.Host;
-using G = Protection.ProtectionGuard;
 
 namespace cad.Tests
 {
@@ -24,12 +23,6 @@ namespace cad.Tests
         static Line AddLine(double x1, double y1, double x2, double y2) { return Cad.Add(new Line(new Point3d(x1, y1, 0), new Point3d(x2, y2, 0))); }
 
         static Shape AddShape(string name, double x) { return Cad.Add(new Shape { Name = name, Position = new Point3d(x, 1, 0), Rotation = 0.5, Layer = "0" }); }
-
-        static void DefineBlock(Database db, string name)
-        {
-            using (Transaction tr = db.TransactionManager.StartTransaction())
-                ((BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForWrite)).Add(new BlockTableRecord { Name = name });
-        }
 
         /// <summary>Loads the plug-in into the host and runs the command as the host dispatches it.</summary>
         static string Dispatch(string command, string answers)
@@ -52,10 +45,10 @@ namespace cad.Tests
             Cad.Reset();
             Square(true);
             string[] sent = Sent(Dispatch("cut", "0,5\n"));
-            string zoom = "Command: " + G.DecodeBase64Text("WgBvAG8AbQA=") + " ";
-            Assert.StartsWith(zoom + G.DecodeBase64Text("VwA=") + " -5,-5,0 15,15,0", sent.First());
-            Assert.Equal(zoom + G.DecodeBase64Text("UAA="), sent.Last().TrimEnd());
-            Assert.Equal(24, sent.Count(l => l.StartsWith("Command: " + G.DecodeBase64Text("VABSAEkATQA="))));
+            string zoom = "Command: " + Cad.Hidden("WgBvAG8AbQA=") + " ";
+            Assert.StartsWith(zoom + Cad.Hidden("VwA=") + " -5,-5,0 15,15,0", sent.First());
+            Assert.Equal(zoom + Cad.Hidden("UAA="), sent.Last().TrimEnd());
+            Assert.Equal(24, sent.Count(l => l.StartsWith("Command: " + Cad.Hidden("VABSAEkATQA="))));
         }
 
         [Theory, InlineData(true), InlineData(false)]
@@ -63,7 +56,7 @@ namespace cad.Tests
         {
             Cad.Reset();
             Square(ccw);
-            Point3d[] p = PointsOf(Sent(Cad.Run("0,5\n", new OffsetDrafting.OffsetDrawer().ProcessSelectedEntity)), G.DecodeBase64Text("VABSAEkATQA="));
+            Point3d[] p = PointsOf(Sent(Cad.Run("0,5\n", new OffsetDrafting.OffsetDrawer().ProcessSelectedEntity)), Cad.Hidden("VABSAEkATQA="));
             Assert.Equal(48, p.Length);
             Assert.All(p, q => Assert.True(Math.Max(Math.Abs(q.X - 5), Math.Abs(q.Y - 5)) > 5.7));
             Assert.Equal(-4.8, p.Min(q => q.X), 6);
@@ -75,7 +68,7 @@ namespace cad.Tests
         {
             Cad.Reset();
             MainClass main = Cad.NewMainClass();
-            Cad.Run("0,0\n10,0\n" + G.DecodeBase64Text("QQByAGMA") + "\n20,0\n\n", main.MyPolyJig);
+            Cad.Run("0,0\n10,0\n" + Cad.Hidden("QQByAGMA") + "\n20,0\n\n", main.MyPolyJig);
             Polyline pl = Cad.ModelSpace().OfType<Polyline>().Single();
             Assert.Equal(new[] { 0.0, 10, 20 }, Enumerable.Range(0, pl.NumberOfVertices).Select(i => pl.GetPoint2dAt(i).X));
             Assert.Equal(0.5, pl.GetBulgeAt(1));
@@ -99,7 +92,7 @@ namespace cad.Tests
             Cad.Reset();
             PolylineDrawJig jig = new PolylineDrawJig(Matrix3d.Identity);
             var ed = Application.DocumentManager.MdiActiveDocument.Editor;
-            Cad.Run(x + "," + y + "\n" + G.DecodeBase64Text("VwA=") + "\n" + dms + "\n10\n", () => { ed.Drag(jig); jig.AddVertex(); ed.Drag(jig); });
+            Cad.Run(x + "," + y + "\n" + Cad.Hidden("VwA=") + "\n" + dms + "\n10\n", () => { ed.Drag(jig); jig.AddVertex(); ed.Drag(jig); });
             Point2d p = ((Polyline)jig.GetEntity()).GetPoint2dAt(1);
             Assert.Equal(ex, p.X, 4);
             Assert.Equal(ey, p.Y, 4);
@@ -141,13 +134,13 @@ namespace cad.Tests
             LayerMapping.LayerMapper.UnitFactor = 2;
             Database file = new Database();
             file.ModelSpace.AppendEntity(new Line(new Point3d(0, 0, 0), new Point3d(1, 0, 0)));
-            file.SaveAs("fileblock7" + G.DecodeBase64Text("LgBkAHcAZwA="), DwgVersion.Current);
-            DefineBlock(Cad.Db, "inblock7");
+            file.SaveAs("fileblock7" + Cad.Hidden("LgBkAHcAZwA="), DwgVersion.Current);
+            Cad.AddRecord(Cad.Db.BlockTableId, new BlockTableRecord { Name = "inblock7" });
             AddShape("inblock7", 1);
             AddShape("fileblock7", 2);
             Shape none = AddShape("noblock7", 3);
             try { Cad.Run("", main.ShapeToBlock); }
-            finally { File.Delete("fileblock7" + G.DecodeBase64Text("LgBkAHcAZwA=")); }
+            finally { File.Delete("fileblock7" + Cad.Hidden("LgBkAHcAZwA=")); }
             Assert.Equal(new[] { "inblock7", "fileblock7" }, Cad.ModelSpace().OfType<BlockReference>().Select(b => b.Name));
             Assert.All(Cad.ModelSpace().OfType<BlockReference>(), b => Assert.Equal(0.5, b.Rotation));
             Assert.Equal(2, Cad.ModelSpace().OfType<BlockReference>().First().ScaleFactors.X);
@@ -158,19 +151,19 @@ namespace cad.Tests
         public void LoadHooksTheDocumentAndActivationReloadsTheSettingsAndHooksTheNewOne()
         {
             Cad.Reset();
-            Application.SetSystemVariable(G.DecodeBase64Text("VQBTAEUAUgBJADUA"), 500);
-            Application.SetSystemVariable(G.DecodeBase64Text("VQBTAEUAUgBJADQA"), 2);
+            Application.SetSystemVariable(Cad.Hidden("VQBTAEUAUgBJADUA"), 500);
+            Application.SetSystemVariable(Cad.Hidden("VQBTAEUAUgBJADQA"), 2);
             AcadHost.Load(typeof(MainClass).Assembly);
-            Assert.Contains("500", (string)Application.GetSystemVariable(G.DecodeBase64Text("TQBvAGQAZQBNAGEAYwByAG8A")));
+            Assert.Contains("500", (string)Application.GetSystemVariable(Cad.Hidden("TQBvAGQAZQBNAGEAYwByAG8A")));
             new PolylineTools.PolylineUtilities().TagEntityName(AddLine(0, 0, 10, 0), "tagged");
             Assert.Contains("tagged", Application.DocumentManager.MdiActiveDocument.Editor.MoveCursor(new Point3d(5, 0, 0)));
 
             Application.DocumentManager.Activate(new Document(new Database()));
             Assert.Equal(500, LayerMapping.LayerMapper.ScaleFactor);
             Assert.Equal(0.5, LayerMapping.LayerMapper.UnitFactor);
-            DefineBlock(Cad.Db, "inblock7");
+            Cad.AddRecord(Cad.Db.BlockTableId, new BlockTableRecord { Name = "inblock7" });
             AddShape("inblock7", 1);
-            Cad.Run("", () => AcadHost.Execute(G.DecodeBase64Text("YwBsAG8AcwBlAA==")));
+            Cad.Run("", () => AcadHost.Execute(Cad.Hidden("YwBsAG8AcwBlAA==")));
             Assert.Equal(0.5, Cad.ModelSpace().OfType<BlockReference>().Single().ScaleFactors.X);
         }
     }

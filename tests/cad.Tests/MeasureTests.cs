@@ -23,14 +23,6 @@ namespace cad.Tests
             return main;
         }
 
-        static void Pline(double length)
-        {
-            Polyline pl = new Polyline();
-            pl.AddVertexAt(0, new Point2d(0, 0), 0, 0, 0);
-            pl.AddVertexAt(1, new Point2d(length, 0), 0, 0, 0);
-            Cad.Add(pl);
-        }
-
         [Theory]
         [InlineData("uXANVCwAWAAsAFkALABIAA==", "1\n10,20,5\nA\n30,40.5\nB\n\n", "A,20.000,10.000,5.000", "B,40.500,30.000,0.000")]
         [InlineData("j173UywAWAAsAFkALABIAA==", "2\n10,20\n", "1,20.000,10.000,0.000", "2,40.500,30.000,0.000")]
@@ -49,10 +41,10 @@ namespace cad.Tests
                 Cad.Run(answers + "1\n0,0\n", main.MakeXYZS);
                 output = Cad.Run("3\n,\n0,0\n", main.MakeXYZS);
             }, f => Dialogs.ChooseFile(f, copy));
-            string[] expected = { ProtectionGuard.DecodeBase64Text(header), line1, line2 };
-            Assert.Equal(expected, File.ReadAllLines(ProtectionGuard.DecodeBase64Text("YwA6AFwAaABhAG8ALgB0AHgAdAA=")));
+            string[] expected = { Cad.Hidden(header), line1, line2 };
+            Assert.Equal(expected, File.ReadAllLines(Cad.Hidden("YwA6AFwAaABhAG8ALgB0AHgAdAA=")));
             Assert.Equal(expected, File.ReadAllLines(copy));
-            Assert.Contains(ProtectionGuard.DecodeBase64Text("aIg8aIGJPmWEdk1Pbn86AA=="), output);
+            Assert.Contains(Cad.Hidden("aIg8aIGJPmWEdk1Pbn86AA=="), output);
             Assert.Empty(Cad.ModelSpace().OfType<Table>());
         }
 
@@ -82,7 +74,7 @@ namespace cad.Tests
         public void BaimigongliInsertsKilometreLabelsOnA2dPolyline()
         {
             MainClass main = Start(0, 1000);
-            Pline(2500);
+            Cad.Add(Cad.Pline(0, 0, 2500, 0));
             List<string> inserts = Inserts(Cad.Run("\n50,0\n", main.BaiMiGongLi));
             Assert.Equal(2, inserts.Count);
             Assert.Contains(" 1000,0,0 ", inserts[0]);
@@ -96,7 +88,7 @@ namespace cad.Tests
         public void BaimigongliNumbersTicksOneToNineThenZero()
         {
             MainClass main = Start(0, 1000);
-            Pline(1150);
+            Cad.Add(Cad.Pline(0, 0, 1150, 0));
             Cad.Run("1\n50,0\n", main.BaiMiGongLi);
             List<Entity> ms = Cad.ModelSpace();
             Assert.Equal("1 2 3 4 5 6 7 8 9 0 1", string.Join(" ", ms.OfType<DBText>().Select(t => t.TextString)));
@@ -109,11 +101,11 @@ namespace cad.Tests
         public void BaimigongliStepsByTheMapScaleInUnitMode1()
         {
             MainClass main = Start(1, 500);
-            Pline(650);
+            Cad.Add(Cad.Pline(0, 0, 650, 0));
             Cad.Run("1\n50,0\n", main.BaiMiGongLi);
             Assert.Equal(new[] { 200.0, 400, 600 }, Cad.ModelSpace().OfType<Line>().Select(l => l.StartPoint.X));
             Cad.ModelSpace().ForEach(e => CadTools.DrawingDatabase.EraseEntity(e.ObjectId));
-            Pline(4500);
+            Cad.Add(Cad.Pline(0, 0, 4500, 0));
             List<string> inserts = Inserts(Cad.Run("2\n50,0\n", main.BaiMiGongLi));
             Assert.Equal(2, inserts.Count);
             Assert.Contains(" 2000,0,0 ", inserts[0]);

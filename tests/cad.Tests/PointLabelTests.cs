@@ -9,9 +9,8 @@ namespace cad.Tests
     /// <summary>bzzb, DrawKZD, BGC, EditHeight, EH, setname (with its tooltip) and tcblock.</summary>
     public class PointLabelTests
     {
-        static string Hidden(string encoded) { return Protection.ProtectionGuard.DecodeBase64Text(encoded); }
         /// <summary>The elevation block BGC inserts and EditHeight and EH look for.</summary>
-        static readonly string ElevationBlock = Hidden("ZwBjADIAMAAwAA==");
+        static readonly string ElevationBlock = Cad.Hidden("ZwBjADIAMAAwAA==");
 
         /// <summary>A new MainClass with plain map settings and the named blocks defined in the drawing.</summary>
         static MainClass Start(params string[] blocks)
@@ -20,11 +19,7 @@ namespace cad.Tests
             MainClass main = Cad.NewMainClass();
             LayerMapping.LayerMapper.UnitFactor = 1;
             LayerMapping.LayerMapper.BaseOffset = 0;
-            using (Transaction tr = Cad.Db.TransactionManager.StartTransaction())
-            {
-                BlockTable bt = (BlockTable)tr.GetObject(Cad.Db.BlockTableId, OpenMode.ForWrite);
-                foreach (string name in blocks) bt.Add(new BlockTableRecord { Name = name });
-            }
+            foreach (string name in blocks) Cad.AddRecord(Cad.Db.BlockTableId, new BlockTableRecord { Name = name });
             return main;
         }
 
@@ -41,7 +36,7 @@ namespace cad.Tests
             Assert.Equal(4, lines.Length);
             Assert.Equal(new Point3d(30, 40, 0), lines[0].EndPoint);
             Assert.True(lines[1].EndPoint.X > 30 && lines[3].EndPoint.X < 0);
-            Assert.Equal(new[] { Hidden("WAA9AA==") + "20.000", Hidden("WQA9AA==") + "10.000" }, Texts().Take(2));
+            Assert.Equal(new[] { Cad.Hidden("WAA9AA==") + "20.000", Cad.Hidden("WQA9AA==") + "10.000" }, Texts().Take(2));
             Assert.Equal(lines[3].EndPoint.X, Cad.ModelSpace().OfType<DBText>().Last().Position.X);
         }
 
@@ -50,7 +45,7 @@ namespace cad.Tests
         {
             MainClass main = Start();
             Cad.Run("2\n1234.8,1237.6\n1237.5,1232.4\n^C\n", main.DrawDimensionText);
-            string x = Hidden("WAA9AA=="), y = Hidden("WQA9AA==");
+            string x = Cad.Hidden("WAA9AA=="), y = Cad.Hidden("WQA9AA==");
             Assert.Equal(new[] { x + "1240", y + "1230", x + "1230", y + "1240" }, Texts());
             Assert.Equal(new Point3d(1236, 1238.5, 0), Cad.ModelSpace().OfType<DBText>().First().Position);
         }
@@ -145,18 +140,18 @@ namespace cad.Tests
             MainClass main = Start();
             Line line = Cad.Add(new Line(new Point3d(0, 0, 0), new Point3d(10, 0, 0)));
             Cad.Run("5,0\nroad\n5,0\nriver\n", () => { main.setname(); main.setname(); });
-            var record = CadTools.DrawingDatabase.GetExtensionRecord(line.ObjectId, Hidden("RQBuAHQAaQB0AHkATgBhAG0AZQA=")).Cast<TypedValue>();
+            var record = CadTools.DrawingDatabase.GetExtensionRecord(line.ObjectId, Cad.Hidden("RQBuAHQAaQB0AHkATgBhAG0AZQA=")).Cast<TypedValue>();
             Assert.Equal("road", record.Single().Value);
         }
 
         [Fact]
         public void TcblockFillsADrawnBoundaryWithTheFixedBlockOnA100GridAndErasesIt()
         {
-            MainClass main = Start(Hidden("YQBjAGYAZwB3AA=="));
+            MainClass main = Start(Cad.Hidden("YQBjAGYAZwB3AA=="));
             Cad.Run("L\nB\n4\n120,120\n480,120\n480,480\n120,480\n\n", main.TcBlock);
             Assert.Empty(Cad.ModelSpace().OfType<Polyline>());
             Assert.Equal(9, Blocks().Length);
-            Assert.All(Blocks(), b => Assert.Equal(Hidden("dABrAA=="), b.Layer));
+            Assert.All(Blocks(), b => Assert.Equal(Cad.Hidden("dABrAA=="), b.Layer));
         }
 
         [Theory]

@@ -23,20 +23,13 @@ namespace cad.Tests
         // Answers to button 2: from a route, pick it, start and end elevations, no copy.
         const string Load = "1\n10,0\n10\n20\n\n";
 
-        static Polyline Route(params double[] xy)
-        {
-            Polyline route = new Polyline();
-            for (int i = 0; i < xy.Length; i += 2) route.AddVertexAt(i / 2, new Point2d(xy[i], xy[i + 1]), 0, 0, 0);
-            return route;
-        }
-
         /// <summary>A route (0,0)-(200,0)-(200,100) with elevation blocks at chainages 50, 150 and 250 and one outside the band.</summary>
         static MainClass Drawing()
         {
             Cad.Reset();
             MainClass main = Cad.NewMainClass();
             LayerMapping.LayerMapper.UnitFactor = 1;
-            Cad.Add(Route(0, 0, 200, 0, 200, 100));
+            Cad.Add(Cad.Pline(0, 0, 200, 0, 200, 100));
             string block = DecodeBase64Text("RwBDADIAMAAwAA==");
             CadTools.DrawingDatabase.CreateBlockFromEntities(new[] { Cad.Add(new Line(new Point3d(-300, -300, 0), new Point3d(-299, -300, 0))).ObjectId }, block, Point3d.Origin, true);
             foreach (double[] b in new[] { new[] { 50, 0.5, 12.5 }, new[] { 150, -0.5, 14.0 }, new[] { 200.5, 50, 13.0 }, new[] { 100, 5, 99.0 } })
@@ -132,7 +125,7 @@ namespace cad.Tests
             Set(p, "segmentLength", 1000.0);
             Set(p, "segmentGap", 500.0);
             Set(p, "gapMode", gapMode);
-            p.DrawProfile(Route(0, 0, 2200, 0), "profile", Point3d.Origin, "All", "");
+            p.DrawProfile(Cad.Pline(0, 0, 2200, 0), "profile", Point3d.Origin, "All", "");
             Assert.Equal(pages, Get(p, "pageCount"));
         }
 
@@ -141,7 +134,7 @@ namespace cad.Tests
         {
             ProfilePlotter p = Plotter();
             p.IsSegmented = true;
-            p.DrawProfile(Route(0, 0, 300, 0), "profile", Point3d.Origin, "60-250", "");
+            p.DrawProfile(Cad.Pline(0, 0, 300, 0), "profile", Point3d.Origin, "60-250", "");
             Assert.Equal(new double[] { 0, 50, 60, 150, 160, 250, 260, 300 }, Xs(p));
             Assert.Equal(12.65, ((Point2d2[])Get(p, "profile"))[2].Y, 9);
             // Two pages, each moving the insertion point down by a sheet (300 + 100).

@@ -13,7 +13,6 @@ namespace cad.Tests
     {
         const string Path3 = "0,0\n10,0\n10,10\n\n", Square = "0,0\n0,10\n10,10\n10,0\n\n";
 
-        static string D(string b64) { return Protection.ProtectionGuard.DecodeBase64Text(b64); }
 
         static string Run(Func<MainClass, Action> command, string answers)
         {
@@ -27,7 +26,7 @@ namespace cad.Tests
         /// <summary>Each command sent as its first letter, point and angle in steps of π/4: "s10,0,0@4".</summary>
         static string Sig(string output)
         {
-            string r = D("cgA=");
+            string r = Cad.Hidden("cgA=");
             return string.Join(" ", output.Split('\n').Where(l => l.StartsWith("Command: ")).Select(l =>
             {
                 string[] t = l.Trim().Split(' ');
@@ -38,7 +37,7 @@ namespace cad.Tests
 
         static string Role(Entity e)
         {
-            ResultBuffer rb = CadTools.DrawingDatabase.GetExtensionRecord(e.ObjectId, D("RQBuAHQAaQB0AHkATgBhAG0AZQA="));
+            ResultBuffer rb = CadTools.DrawingDatabase.GetExtensionRecord(e.ObjectId, Cad.Hidden("RQBuAHQAaQB0AHkATgBhAG0AZQA="));
             return rb == null ? null : (string)rb.Cast<TypedValue>().First().Value;
         }
 
@@ -48,18 +47,12 @@ namespace cad.Tests
                 .Select(p => string.Format(CultureInfo.InvariantCulture, "{0:0.##},{1:0.##}", p.X, p.Y))) + (pl.Closed ? " closed" : "");
         }
 
-        static void AddRecord(ObjectId table, SymbolTableRecord record)
-        {
-            using (Transaction tr = Cad.Db.TransactionManager.StartTransaction())
-                ((SymbolTable)tr.GetObject(table, OpenMode.ForWrite)).Add(record);
-        }
-
         /// <summary>A menu kind: the commands it sends, the entities it leaves, one of them tagged with its role.</summary>
         static void Kind(Func<MainClass, Action> command, string answers, string type, string sig, int entities)
         {
             Assert.Equal(sig, Sig(Run(command, answers)));
             Assert.Equal(entities, Cad.ModelSpace().Count);
-            Assert.Contains(D(type), Cad.ModelSpace().Select(Role));
+            Assert.Contains(Cad.Hidden(type), Cad.ModelSpace().Select(Role));
         }
 
         [Fact]
@@ -67,9 +60,9 @@ namespace cad.Tests
         {
             Run(m => m.DrawWqPattern, "2\n" + Path3 + "2\n\n");
             Polyline[] pl = Cad.ModelSpace().OfType<Polyline>().ToArray();
-            Assert.Equal(new[] { D("SgBNAEQA"), D("eAA1ADkA"), D("nU/Ua4tP9FaZWA==") }, new[] { pl[0].Layer, pl[0].Linetype, Role(pl[0]) });
+            Assert.Equal(new[] { Cad.Hidden("SgBNAEQA"), Cad.Hidden("eAA1ADkA"), Cad.Hidden("nU/Ua4tP9FaZWA==") }, new[] { pl[0].Layer, pl[0].Linetype, Role(pl[0]) });
             Assert.Equal("0,-2 12,-2 12,10", Verts(pl[1]));
-            Assert.Equal(D("YwBvAG4AdABpAG4AdQBvAHUAcwA="), pl[1].Linetype);
+            Assert.Equal(Cad.Hidden("YwBvAG4AdABpAG4AdQBvAHUAcwA="), pl[1].Linetype);
         }
 
         [Theory]
@@ -90,7 +83,7 @@ namespace cad.Tests
         {
             Kind(m => m.DrawDLSS, kind + "\n" + Path3 + "\n", type, sig, 1);
             Polyline pl = Cad.ModelSpace().OfType<Polyline>().Single();
-            Assert.Equal(new[] { D("RwBYAFkAWgA="), D("YwBvAG4AdABpAG4AdQBvAHUAcwA=") }, new[] { pl.Layer, pl.Linetype });
+            Assert.Equal(new[] { Cad.Hidden("RwBYAFkAWgA="), Cad.Hidden("YwBvAG4AdABpAG4AdQBvAHUAcwA=") }, new[] { pl.Layer, pl.Linetype });
         }
 
         [Theory]
@@ -107,7 +100,7 @@ namespace cad.Tests
         {
             Run(m => m.DrawK, "11\n0,0\n20,0\n\n\n0,5\n20,5\n\n\n");
             Polyline2d top = Cad.ModelSpace().OfType<Polyline2d>().First();
-            Assert.Equal(new[] { D("RABNAFQAWgA="), D("J1mcZWFX") }, new[] { top.Layer, Role(top) });
+            Assert.Equal(new[] { Cad.Hidden("RABNAFQAWgA="), Cad.Hidden("J1mcZWFX") }, new[] { top.Layer, Role(top) });
             Polyline[] marks = Cad.ModelSpace().OfType<Polyline>().ToArray();
             Assert.Equal(10, marks.Length);
             Assert.Equal("2,0 2,1|4,0 4,5", Verts(marks[0]) + "|" + Verts(marks[1]));
@@ -116,18 +109,18 @@ namespace cad.Tests
         [Fact]
         public void SPlainLineAsksLinetypeScale()
         {
-            string output = Run(m => m.DrawS, "1\n0,0\n20,0\n\n" + D("WQA=") + "\n");
+            string output = Run(m => m.DrawS, "1\n0,0\n20,0\n\n" + Cad.Hidden("WQA=") + "\n");
             Polyline pl = Cad.ModelSpace().OfType<Polyline>().Single();
-            Assert.Equal(new[] { D("UwBYAFMAUwA="), D("eAAzADMA"), D("H1cojbNsYZZOVw==") }, new[] { pl.Layer, pl.Linetype, Role(pl) });
-            Assert.Contains("Command: " + D("cABlAGQAaQB0AA==") + " " + pl.ObjectId + " ", output);
+            Assert.Equal(new[] { Cad.Hidden("UwBYAFMAUwA="), Cad.Hidden("eAAzADMA"), Cad.Hidden("H1cojbNsYZZOVw==") }, new[] { pl.Layer, pl.Linetype, Role(pl) });
+            Assert.Contains("Command: " + Cad.Hidden("cABlAGQAaQB0AA==") + " " + pl.ObjectId + " ", output);
         }
 
         [Fact]
         public void DrawplineTurnsAGridLinetypeToItsTwin()
         {
-            string x = D("eAA=");
-            Run(m => () => { AddRecord(Cad.Db.LinetypeTableId, new LinetypeTableRecord { Name = x + "41" }); m.drawpline(); },
-                "L1|" + x + "40|0.3|T1\n0,0\n10,0\n\n" + D("TgA=") + "\n\n");
+            string x = Cad.Hidden("eAA=");
+            Run(m => () => { Cad.AddRecord(Cad.Db.LinetypeTableId, new LinetypeTableRecord { Name = x + "41" }); m.drawpline(); },
+                "L1|" + x + "40|0.3|T1\n0,0\n10,0\n\n" + Cad.Hidden("TgA=") + "\n\n");
             Polyline pl = Cad.ModelSpace().OfType<Polyline>().Single();
             Assert.Equal(new object[] { "L1", x + "41", 0.3, "T1" }, new object[] { pl.Layer, pl.Linetype, pl.ConstantWidth, Role(pl) });
         }
@@ -147,17 +140,17 @@ namespace cad.Tests
             ObjectId layer = ObjectId.Null;
             string output = Run(m => () =>
             {
-                AddRecord(Cad.Db.BlockTableId, new BlockTableRecord { Name = "B1" });
-                AddRecord(Cad.Db.LayerTableId, new LayerTableRecord { Name = "L1" });
+                Cad.AddRecord(Cad.Db.BlockTableId, new BlockTableRecord { Name = "B1" });
+                Cad.AddRecord(Cad.Db.LayerTableId, new LayerTableRecord { Name = "L1" });
                 Cad.Add(new Shape { Name = "S1", Position = new Point3d(3, 3, 0) });
                 LayerMapper.BaseOffset = 0.5;
                 m.insertBlock();
                 layer = Cad.Db.Clayer;
                 m.drawSame();
             }, "L1|B1|T1\n3,3\n");
-            string at = D("XAA="), turn = 0.5 + D("cgA=");
-            Assert.Contains("Command: " + string.Join(" ", D("LQBpAG4AcwBlAHIAdAA="), "B1", at, 1, 1, turn), output);
-            Assert.Contains("Command: " + string.Join(" ", D("cwBoAGEAcABlAA=="), "S1", at, 1, turn), output);
+            string at = Cad.Hidden("XAA="), turn = 0.5 + Cad.Hidden("cgA=");
+            Assert.Contains("Command: " + string.Join(" ", Cad.Hidden("LQBpAG4AcwBlAHIAdAA="), "B1", at, 1, 1, turn), output);
+            Assert.Contains("Command: " + string.Join(" ", Cad.Hidden("cwBoAGEAcABlAA=="), "S1", at, 1, turn), output);
             using (Transaction tr = Cad.Db.TransactionManager.StartTransaction())
                 Assert.Equal(((LayerTable)tr.GetObject(Cad.Db.LayerTableId, OpenMode.ForRead))["L1"], layer);
         }
@@ -174,7 +167,7 @@ namespace cad.Tests
         {
             Cad.Reset();
             Polyline pl = null;
-            Cad.Run(string.Format(answers, D(keyword)), () => pl = new PolylineDrawing.PolylineDrawer().DrawPolyline("L1", "c"));
+            Cad.Run(string.Format(answers, Cad.Hidden(keyword)), () => pl = new PolylineDrawing.PolylineDrawer().DrawPolyline("L1", "c"));
             Assert.Equal(vertices, Verts(pl));
         }
 
