@@ -1,6 +1,7 @@
 // Stand-in for AutoCAD: the application, its documents, system variables, runtime attributes and
 // file dialogs, with the members the plug-in calls. Not AutoCAD's code; written from the plug-in's
-// calls. Modal dialogs are shown with Windows Forms' ShowDialog.
+// calls. Modal dialogs are shown with Windows Forms' ShowDialog; file dialogs open in the current
+// folder.
 using System;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -164,6 +165,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
 namespace Autodesk.AutoCAD.Windows
 {
+    using System.IO;
     using System.Windows.Forms;
 
     public class SaveFileDialog
@@ -173,6 +175,7 @@ namespace Autodesk.AutoCAD.Windows
         public SaveFileDialog(string title, string defaultName, string extension, string dialogName, SaveFileDialogFlags flags)
         {
             dialog.Title = title;
+            dialog.InitialDirectory = Directory.GetCurrentDirectory();
             dialog.FileName = defaultName;
             dialog.Filter = Filter(extension);
         }
@@ -196,6 +199,7 @@ namespace Autodesk.AutoCAD.Windows
         public OpenFileDialog(string title, string defaultName, string extension, string dialogName, OpenFileDialogFlags flags)
         {
             dialog.Title = title;
+            dialog.InitialDirectory = Directory.GetCurrentDirectory();
             dialog.FileName = defaultName;
             dialog.Filter = SaveFileDialog.Filter(extension);
         }
