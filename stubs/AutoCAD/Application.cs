@@ -168,12 +168,13 @@ namespace Autodesk.AutoCAD.Windows
     using System.IO;
     using System.Windows.Forms;
 
-    public class SaveFileDialog
+    /// <summary>What both file dialogs share: a Windows Forms dialog opening in the current folder.</summary>
+    public abstract class FileDialogBase
     {
-        public enum SaveFileDialogFlags { DefaultIsFolder = 1 }
-        readonly System.Windows.Forms.SaveFileDialog dialog = new System.Windows.Forms.SaveFileDialog();
-        public SaveFileDialog(string title, string defaultName, string extension, string dialogName, SaveFileDialogFlags flags)
+        readonly FileDialog dialog;
+        internal FileDialogBase(FileDialog dialog, string title, string defaultName, string extension)
         {
+            this.dialog = dialog;
             dialog.Title = title;
             dialog.InitialDirectory = Directory.GetCurrentDirectory();
             dialog.FileName = defaultName;
@@ -183,7 +184,7 @@ namespace Autodesk.AutoCAD.Windows
         public string Filename { get { return dialog.FileName; } }
 
         /// <summary>AutoCAD's "txt;dat;*" list as a Windows Forms filter.</summary>
-        internal static string Filter(string extensions)
+        static string Filter(string extensions)
         {
             List<string> parts = new List<string>();
             foreach (string e in extensions.Split(';'))
@@ -192,18 +193,17 @@ namespace Autodesk.AutoCAD.Windows
         }
     }
 
-    public class OpenFileDialog
+    public class SaveFileDialog : FileDialogBase
+    {
+        public enum SaveFileDialogFlags { DefaultIsFolder = 1 }
+        public SaveFileDialog(string title, string defaultName, string extension, string dialogName, SaveFileDialogFlags flags)
+            : base(new System.Windows.Forms.SaveFileDialog(), title, defaultName, extension) { }
+    }
+
+    public class OpenFileDialog : FileDialogBase
     {
         public enum OpenFileDialogFlags { DoNotTransferRemoteFiles = 1 }
-        readonly System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog();
         public OpenFileDialog(string title, string defaultName, string extension, string dialogName, OpenFileDialogFlags flags)
-        {
-            dialog.Title = title;
-            dialog.InitialDirectory = Directory.GetCurrentDirectory();
-            dialog.FileName = defaultName;
-            dialog.Filter = SaveFileDialog.Filter(extension);
-        }
-        public DialogResult ShowDialog() { return dialog.ShowDialog(); }
-        public string Filename { get { return dialog.FileName; } }
+            : base(new System.Windows.Forms.OpenFileDialog(), title, defaultName, extension) { }
     }
 }

@@ -70,17 +70,23 @@ namespace cad.Tests
             return output.Split('\n').Where(l => l.StartsWith("Command: ")).ToList();
         }
 
+        /// <summary>The inserts sent are the labels at these stations, numbered 1, 2, ...</summary>
+        static void AssertLabels(List<string> inserts, params string[] stations)
+        {
+            Assert.Equal(stations.Length, inserts.Count);
+            for (int i = 0; i < stations.Length; i++)
+            {
+                Assert.Contains(" " + stations[i] + ",0,0 ", inserts[i]);
+                Assert.EndsWith(" " + (i + 1), inserts[i]);
+            }
+        }
+
         [Fact]
         public void BaimigongliInsertsKilometreLabelsOnA2dPolyline()
         {
             MainClass main = Start(0, 1000);
             Cad.Add(Cad.Pline(0, 0, 2500, 0));
-            List<string> inserts = Inserts(Cad.Run("\n50,0\n", main.BaiMiGongLi));
-            Assert.Equal(2, inserts.Count);
-            Assert.Contains(" 1000,0,0 ", inserts[0]);
-            Assert.EndsWith(" 1", inserts[0]);
-            Assert.Contains(" 2000,0,0 ", inserts[1]);
-            Assert.EndsWith(" 2", inserts[1]);
+            AssertLabels(Inserts(Cad.Run("\n50,0\n", main.BaiMiGongLi)), "1000", "2000");
             Assert.IsType<Polyline2d>(Cad.ModelSpace().Single());
         }
 
@@ -106,12 +112,7 @@ namespace cad.Tests
             Assert.Equal(new[] { 200.0, 400, 600 }, Cad.ModelSpace().OfType<Line>().Select(l => l.StartPoint.X));
             Cad.ModelSpace().ForEach(e => CadTools.DrawingDatabase.EraseEntity(e.ObjectId));
             Cad.Add(Cad.Pline(0, 0, 4500, 0));
-            List<string> inserts = Inserts(Cad.Run("2\n50,0\n", main.BaiMiGongLi));
-            Assert.Equal(2, inserts.Count);
-            Assert.Contains(" 2000,0,0 ", inserts[0]);
-            Assert.EndsWith(" 1", inserts[0]);
-            Assert.Contains(" 4000,0,0 ", inserts[1]);
-            Assert.EndsWith(" 2", inserts[1]);
+            AssertLabels(Inserts(Cad.Run("2\n50,0\n", main.BaiMiGongLi)), "2000", "4000");
         }
     }
 }
