@@ -180,10 +180,11 @@ namespace PolylineJigs
 
         /// <summary>
         /// Despite its name, mIsClose selects arc (ALPHA) or straight (0) for the segment ending at
-        /// the moving vertex.
+        /// the moving vertex and for the segments drawn after it.
         /// </summary>
         private void SetPolyStatus(bool mIsClose)
         {
+            b = mIsClose;
             double dBulge = 0;
             if (mIsClose)
                 dBulge = ALPHA;

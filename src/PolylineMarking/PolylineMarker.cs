@@ -236,11 +236,12 @@ namespace PolylineMarking
                 PolylineTools.PolylineUtilities utilities = new PolylineUtilities();
                 Polyline offsetCurve = null;
                 double offset = 0;
-                // Offsets grow by spacing until the next one would go beyond the opening. With
-                // spacing 1, UnitFactor 1 and opening 3.5, copies are made at 1, 2 and 3.
+                // Offsets grow by spacing, on the opening's side, until the next one would go
+                // beyond the opening. With spacing 1, UnitFactor 1 and opening 3.5, copies are made
+                // at 1, 2 and 3; with opening -3.5, at -1, -2 and -3.
                 while (Math.Abs(offset) <= Math.Abs(opening))
                 {
-                    offset += spacing * LayerMapper.UnitFactor;
+                    offset += Math.Sign(opening) * spacing * LayerMapper.UnitFactor;
                     if (Math.Abs(offset) > Math.Abs(opening)) return;
                     offsetCurve = polyline.GetOffsetCurves(offset)[0] as Polyline;
                     CadTools.DrawingDatabase.AddEntityToCurrentSpace(offsetCurve);

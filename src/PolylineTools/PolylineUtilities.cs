@@ -52,8 +52,9 @@ namespace PolylineTools
                             pl.AddVertexAt(i++, new Point2d(vp2.Position.X, vp2.Position.Y), 0.0, vp2.StartWidth, vp2.EndWidth);
                         }
                     }
-                    // Layer, elevation, linetype and colour are copied only in the
+                    // Closed flag, layer, elevation, linetype and colour are copied only in the
                     // vertex-by-vertex branch.
+                    pl.Closed = pl2.Closed;
                     pl.LayerId = pl2.LayerId;
                     pl.Elevation = pl2.Elevation;
                     pl.LinetypeId = pl2.LinetypeId;

@@ -50,7 +50,7 @@ namespace cad
             // Set before the name check so tooltips stay off for the whole command, including the
             // block replacement below.
             IsCommandStart = true;
-            if (e.GlobalCommandName == Protection.ProtectionGuard.DecodeBase64Text("YwBsAG8AcwBlAA==") || e.GlobalCommandName == Protection.ProtectionGuard.DecodeBase64Text("XwBjAGwAbwBzAGUA"))
+            if (string.Equals(e.GlobalCommandName, Protection.ProtectionGuard.DecodeBase64Text("YwBsAG8AcwBlAA=="), System.StringComparison.OrdinalIgnoreCase) || string.Equals(e.GlobalCommandName, Protection.ProtectionGuard.DecodeBase64Text("XwBjAGwAbwBzAGUA"), System.StringComparison.OrdinalIgnoreCase))
             {
                 LayerMapping.LayerMapper docwork = new LayerMapping.LayerMapper();
                 // Blocks are replaced before the closing command runs, while the drawing is still

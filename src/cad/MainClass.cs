@@ -311,18 +311,18 @@ namespace cad
             if (ename == ProtectionGuard.DecodeBase64Text("TABpAG4AZQA="))
             {
                 // This branch and the one at 310 pass width 0. The polyline branches carry over
-                // ConstantWidth.
+                // ConstantWidth, divided by UnitFactor because drawpline scales it again.
                 drawpline(ts.Layer, ts.Linetype, 0, typeval);
             }
             else if (ename == ProtectionGuard.DecodeBase64Text("UABvAGwAeQBsAGkAbgBlAA=="))
             {
                 var pl = ts as Polyline;
-                drawpline(ts.Layer, ts.Linetype, pl.ConstantWidth, typeval);
+                drawpline(ts.Layer, ts.Linetype, pl.ConstantWidth / LayerMapper.UnitFactor, typeval);
             }
             else if (ename == ProtectionGuard.DecodeBase64Text("UABvAGwAeQBsAGkAbgBlADIAZAA="))
             {
                 var pl2d = ts as Polyline2d;
-                drawpline(ts.Layer, ts.Linetype, pl2d.ConstantWidth, typeval);
+                drawpline(ts.Layer, ts.Linetype, pl2d.ConstantWidth / LayerMapper.UnitFactor, typeval);
             }
             else if (ename == ProtectionGuard.DecodeBase64Text("UABvAGwAeQBsAGkAbgBlADMAZAA="))
             {
@@ -386,7 +386,7 @@ namespace cad
                 Polyline newpl = pl.GetOffsetCurves(w)[0] as Polyline;
                 newpl.Linetype = ProtectionGuard.DecodeBase64Text("YwBvAG4AdABpAG4AdQBvAHUAcwA=");
                 DrawingDatabase.AddEntityToCurrentSpace(newpl);
-                linetypeTool.PromptAndApplyLinetype(pl, 0, true, false, type);
+                linetypeTool.PromptAndApplyLinetype(pl, new LayerMapper().MatchDirection, true, false, type);
                 return;
             }
             else if (type == ProtectionGuard.DecodeBase64Text("TZE1db9+") || type == ProtectionGuard.DecodeBase64Text("k481db9+") || type == ProtectionGuard.DecodeBase64Text("nU/Ua4tPNXW/flRYv37vjQ=="))

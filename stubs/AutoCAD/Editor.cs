@@ -1,7 +1,8 @@
 // Stand-in for AutoCAD: the editor's prompts, selections, jigs and cursor events, with the members
 // the plug-in calls. Not AutoCAD's code; written from the plug-in's calls. Each prompt writes its
 // message to Console.Out and reads one line of Console.In: "x,y" or "x,y,z" is a point, an empty
-// line is Enter, a keyword of the prompt is that keyword, "^C" or the end of input is Cancel.
+// line is Enter, a keyword of the prompt (or its shortening) is that keyword, "^C" or the end of
+// input is Cancel.
 // Picking an entity takes a point; a selection takes "all" or two corners "x1,y1 x2,y2".
 using System;
 using System.Collections.Generic;
@@ -21,7 +22,12 @@ namespace Autodesk.AutoCAD.EditorInput
     public class KeywordCollection : List<string>
     {
         public new void Add(string globalName) { base.Add(globalName); }
-        internal string Match(string input) { return this.FirstOrDefault(k => string.Equals(k, input, StringComparison.OrdinalIgnoreCase)); }
+        /// <summary>The keyword typed in full or, as AutoCAD takes it, shortened to no less than its leading capitals.</summary>
+        internal string Match(string input)
+        {
+            return this.FirstOrDefault(k => string.Equals(k, input, StringComparison.OrdinalIgnoreCase))
+                ?? this.FirstOrDefault(k => k.StartsWith(input, StringComparison.OrdinalIgnoreCase) && input.Length >= k.TakeWhile(char.IsUpper).Count());
+        }
     }
 
     public abstract class PromptOptions

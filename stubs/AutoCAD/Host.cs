@@ -1,10 +1,10 @@
 // Stand-in for AutoCAD: a console host that loads a plug-in and runs its commands, reading them from
 // standard input. Not AutoCAD; it does the host's part only:
 //   mono acad.exe <plug-in dll> [drawing file]
-// A line is a command name (case-insensitive), "x,y" (move the cursor there and print the tooltip),
-// "x1,y1 x2,y2" (select what the window crosses as the pickfirst set), "open <file>", "list",
-// "save <file>", "close" (runs the close command and ends) or "quit". The prompts of a command read
-// the lines after it.
+// A line is a command name (case-insensitive; the command events carry it in upper case), "x,y"
+// (move the cursor there and print the tooltip), "x1,y1 x2,y2" (select what the window crosses as
+// the pickfirst set), "open <file>", "list", "save <file>", "close" (any case: runs the close
+// command and ends) or "quit". The prompts of a command read the lines after it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -65,7 +65,7 @@ namespace Autodesk.AutoCAD
                 Point3d a, b;
                 if (line == "") continue;
                 if (line == "quit") return;
-                if (line == "close") { Execute(line); return; }
+                if (line.ToLowerInvariant() == "close") { Execute(line); return; }
                 if (line == "list") foreach (Entity e in ModelSpace()) Console.WriteLine(DrawingFile.Describe(e));
                 else if (words[0] == "open" && words.Length == 2) Application.DocumentManager.Activate(OpenDrawing(words[1]));
                 else if (words[0] == "save" && words.Length == 2) Application.DocumentManager.MdiActiveDocument.Database.SaveAs(words[1], DwgVersion.Current);
@@ -92,14 +92,15 @@ namespace Autodesk.AutoCAD
             return db.ModelSpace.Entities.Where(e => !e.IsErased);
         }
 
-        /// <summary>Runs the command of that name, raising CommandWillStart and CommandEnded around it.</summary>
+        /// <summary>Runs the command of that name, raising CommandWillStart and CommandEnded around it with
+        /// the global name in upper case, as AutoCAD gives it.</summary>
         public static void Execute(string name)
         {
             Document doc = Application.DocumentManager.MdiActiveDocument;
             MethodInfo method = plugIn == null ? null : plugIn.GetTypes().SelectMany(t => t.GetMethods())
                 .FirstOrDefault(m => m.GetCustomAttributes(typeof(CommandMethodAttribute), false).Cast<CommandMethodAttribute>()
                     .Any(c => string.Equals(c.GlobalName, name, StringComparison.OrdinalIgnoreCase)));
-            doc.RaiseCommandWillStart(name);
+            doc.RaiseCommandWillStart(name.ToUpperInvariant());
             try
             {
                 if (method == null) Console.WriteLine("Unknown command \"" + name.ToUpperInvariant() + "\".");
@@ -114,7 +115,7 @@ namespace Autodesk.AutoCAD
             finally
             {
                 doc.Editor.SetImpliedSelection(new ObjectId[0]);
-                doc.RaiseCommandEnded(name);
+                doc.RaiseCommandEnded(name.ToUpperInvariant());
             }
         }
 

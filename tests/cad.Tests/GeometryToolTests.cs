@@ -40,15 +40,23 @@ namespace cad.Tests
         }
 
         [Fact]
-        public void CutRunsAlongTheEdgesOfSixRingsBetweenViewChanges()
+        public void CutTurnsAClosed2dPolylineIntoAClosedOneOnItsLayerAndRunsAlongTheEdgesOfSixRings()
         {
             Cad.Reset();
-            Square(true);
+            Polyline square = Cad.Pline(0, 0, 10, 0, 10, 10, 0, 10);
+            square.Closed = true;
+            Polyline2d boundary = square.ConvertTo(false);
+            boundary.Layer = "L5";
+            boundary.Linetype = "X35";
+            Cad.Add(boundary);
             string[] sent = Sent(Dispatch("cut", "0,5\n"));
             string zoom = "Command: " + Cad.Hidden("WgBvAG8AbQA=") + " ";
             Assert.StartsWith(zoom + Cad.Hidden("VwA=") + " -5,-5,0 15,15,0", sent.First());
             Assert.Equal(zoom + Cad.Hidden("UAA="), sent.Last().TrimEnd());
             Assert.Equal(24, sent.Count(l => l.StartsWith("Command: " + Cad.Hidden("VABSAEkATQA="))));
+            Assert.All(PointsOf(sent, Cad.Hidden("VABSAEkATQA=")), q => Assert.True(Math.Max(Math.Abs(q.X - 5), Math.Abs(q.Y - 5)) > 5.7));
+            Polyline pl = Cad.ModelSpace().OfType<Polyline>().Single();
+            Assert.Equal(new object[] { true, "L5", "X35" }, new object[] { pl.Closed, pl.Layer, pl.Linetype });
         }
 
         [Theory, InlineData(true), InlineData(false)]
@@ -64,14 +72,14 @@ namespace cad.Tests
         }
 
         [Fact]
-        public void MypolyKeepsTheDrawnPolylineOnEnterAndNothingOnCancel()
+        public void MypolyKeepsTheDrawnPolylineOnEnterWithArcsFromArcToLineAndNothingOnCancel()
         {
             Cad.Reset();
             MainClass main = Cad.NewMainClass();
-            Cad.Run("0,0\n10,0\n" + Cad.Hidden("QQByAGMA") + "\n20,0\n\n", main.MyPolyJig);
+            Cad.Run("0,0\n10,0\nA\n20,0\n30,0\nL\n40,0\n\n", main.MyPolyJig);
             Polyline pl = Cad.ModelSpace().OfType<Polyline>().Single();
-            Assert.Equal(new[] { 0.0, 10, 20 }, Enumerable.Range(0, pl.NumberOfVertices).Select(i => pl.GetPoint2dAt(i).X));
-            Assert.Equal(0.5, pl.GetBulgeAt(1));
+            Assert.Equal(new[] { 0.0, 10, 20, 30, 40 }, Enumerable.Range(0, pl.NumberOfVertices).Select(i => pl.GetPoint2dAt(i).X));
+            Assert.Equal(new[] { 0, 0.5, 0.5, 0 }, Enumerable.Range(0, 4).Select(pl.GetBulgeAt));
             Cad.Run("30,0\n40,0\n^C\n", main.MyPolyJig);
             Assert.Single(Cad.ModelSpace());
         }

@@ -132,6 +132,8 @@ namespace cad.Tests
             Assert.Equal("", doc.Editor.MoveCursor(new Point3d(5, 0, 0)));
             doc.RaiseCommandEnded("LINE");
             Assert.Contains("road", doc.Editor.MoveCursor(new Point3d(5, 0, 0)));
+            Cad.Run("", () => Autodesk.AutoCAD.Host.Execute("zoom"));
+            Assert.Equal("", doc.Editor.MoveCursor(new Point3d(5, 0, 0)));
         }
 
         [Fact]

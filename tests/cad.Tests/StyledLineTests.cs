@@ -56,11 +56,12 @@ namespace cad.Tests
         }
 
         [Fact]
-        public void WqWallGetsItsOffsetCopy()
+        public void WqWallGetsItsOffsetCopyAndOnNTheTwinLinetype()
         {
-            Run(m => m.DrawWqPattern, "2\n" + Path3 + "2\n\n");
+            Run(m => m.DrawWqPattern, "2\n" + Path3 + "2\n" + Cad.Hidden("TgA=") + "\n");
             Polyline[] pl = Cad.ModelSpace().OfType<Polyline>().ToArray();
-            Assert.Equal(new[] { Cad.Hidden("SgBNAEQA"), Cad.Hidden("eAA1ADkA"), Cad.Hidden("nU/Ua4tP9FaZWA==") }, new[] { pl[0].Layer, pl[0].Linetype, Role(pl[0]) });
+            string twin = Cad.Hidden("eAA=") + (int.Parse(Cad.Hidden("eAA1ADkA").Substring(1)) + 1);
+            Assert.Equal(new[] { Cad.Hidden("SgBNAEQA"), twin, Cad.Hidden("nU/Ua4tP9FaZWA==") }, new[] { pl[0].Layer, pl[0].Linetype, Role(pl[0]) });
             Assert.Equal("0,-2 12,-2 12,10", Verts(pl[1]));
             Assert.Equal(Cad.Hidden("YwBvAG4AdABpAG4AdQBvAHUAcwA="), pl[1].Linetype);
         }
@@ -73,6 +74,13 @@ namespace cad.Tests
         public void FwKinds(int kind, string more, string type, string sig, int entities)
         {
             Kind(m => m.DrawFW, kind + "\n" + Square + more, type, sig, entities);
+        }
+
+        [Fact]
+        public void FwUStepWithANegativeOpeningPutsTheCopiesOnTheLeft()
+        {
+            Run(m => m.DrawFW, "6\n0,0\n10,0\n\n-2.5\n");
+            Assert.Equal(new[] { "0,1 10,1", "0,2 10,2" }, Cad.ModelSpace().OfType<Polyline>().Skip(1).Select(Verts));
         }
 
         [Theory]
@@ -126,12 +134,16 @@ namespace cad.Tests
         }
 
         [Fact]
-        public void TDrawsAnotherOfThePickedKind()
+        public void TDrawsAnotherOfThePickedKindAtItsWidth()
         {
-            Run(m => () => { m.drawpline(); m.drawSame(); }, "L1|c|0.5|T1\n0,0\n10,0\n\n\n" + "5,0\n0,5\n10,5\n\n\n");
+            Polyline2d picked2d = Cad.Pline(0, 20, 10, 20).ConvertTo(false);
+            picked2d.ConstantWidth = 0.5;
+            Run(m => () => { LayerMapper.UnitFactor = 0.25; m.drawpline(); m.drawSame(); Cad.Add(picked2d); m.drawSame(); },
+                "L1|c|2|T1\n0,0\n10,0\n\n\n" + "5,0\n0,5\n10,5\n\n\n" + "5,20\n0,25\n10,25\n\n\n");
             Polyline[] pl = Cad.ModelSpace().OfType<Polyline>().ToArray();
             Assert.Equal("0,5 10,5", Verts(pl[1]));
             Assert.Equal(new object[] { "L1", "c", 0.5, "T1" }, new object[] { pl[1].Layer, pl[1].Linetype, pl[1].ConstantWidth, Role(pl[1]) });
+            Assert.Equal(0.5, pl[2].ConstantWidth);
         }
 
         [Fact]
