@@ -65,7 +65,7 @@ namespace Autodesk.AutoCAD
                 Point3d a, b;
                 if (line == "") continue;
                 if (line == "quit") return;
-                if (line.ToLowerInvariant() == "close") { Execute(line); return; }
+                if (string.Equals(line, "close", StringComparison.OrdinalIgnoreCase)) { Execute(line); return; }
                 if (line == "list") foreach (Entity e in ModelSpace()) Console.WriteLine(DrawingFile.Describe(e));
                 else if (words[0] == "open" && words.Length == 2) Application.DocumentManager.Activate(OpenDrawing(words[1]));
                 else if (words[0] == "save" && words.Length == 2) Application.DocumentManager.MdiActiveDocument.Database.SaveAs(words[1], DwgVersion.Current);
@@ -100,10 +100,11 @@ namespace Autodesk.AutoCAD
             MethodInfo method = plugIn == null ? null : plugIn.GetTypes().SelectMany(t => t.GetMethods())
                 .FirstOrDefault(m => m.GetCustomAttributes(typeof(CommandMethodAttribute), false).Cast<CommandMethodAttribute>()
                     .Any(c => string.Equals(c.GlobalName, name, StringComparison.OrdinalIgnoreCase)));
-            doc.RaiseCommandWillStart(name.ToUpperInvariant());
+            string globalName = name.ToUpperInvariant();
+            doc.RaiseCommandWillStart(globalName);
             try
             {
-                if (method == null) Console.WriteLine("Unknown command \"" + name.ToUpperInvariant() + "\".");
+                if (method == null) Console.WriteLine("Unknown command \"" + globalName + "\".");
                 else method.Invoke(method.IsStatic ? null : Instance(doc, method.DeclaringType), null);
             }
             catch (TargetInvocationException e)
@@ -115,7 +116,7 @@ namespace Autodesk.AutoCAD
             finally
             {
                 doc.Editor.SetImpliedSelection(new ObjectId[0]);
-                doc.RaiseCommandEnded(name.ToUpperInvariant());
+                doc.RaiseCommandEnded(globalName);
             }
         }
 
