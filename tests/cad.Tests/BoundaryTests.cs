@@ -93,12 +93,7 @@ namespace cad.Tests
         public void AComCommandEndsWithTheReportThatItsServerIsMissing()
         {
             Cad.Reset();
-            string output = null;
-            Dialogs.CloseAll(() => output = Cad.Run("dcj\nquit\n", () =>
-            {
-                Host.Load(typeof(MainClass).Assembly);
-                Host.Run();
-            }));
+            string output = Cad.Host("dcj\nquit\n");
             Assert.Contains("Cannot create ActiveX component", output);
         }
     }

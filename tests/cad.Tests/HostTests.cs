@@ -1,4 +1,3 @@
-using Autodesk.AutoCAD;
 using Xunit;
 
 namespace cad.Tests
@@ -9,12 +8,7 @@ namespace cad.Tests
         public void TheHostRunsATypedCommandAndListsWhatItDrew()
         {
             Cad.Reset();
-            string output = null;
-            Dialogs.CloseAll(() => output = Cad.Run("wzzj\nhello\n10,20\nlist\nquit\n", () =>
-            {
-                Host.Load(typeof(MainClass).Assembly);
-                Host.Run();
-            }));
+            string output = Cad.Host("wzzj\nhello\n10,20\nlist\nquit\n");
             Assert.Contains("DBText\t", output);
             Assert.Contains("\t10,20,0\thello", output);
         }
