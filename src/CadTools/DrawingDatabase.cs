@@ -251,10 +251,12 @@ namespace CadTools
             // This uses the active document's database rather than WorkingDatabase. The two are
             // normally the same.
             Database db = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database;
-            Transaction ts = db.TransactionManager.StartTransaction();
-            Entity ent = (Entity)ts.GetObject(e, OpenMode.ForWrite);
-            ent.TransformBy(m);
-            ts.Commit();
+            using (Transaction ts = db.TransactionManager.StartTransaction())
+            {
+                Entity ent = (Entity)ts.GetObject(e, OpenMode.ForWrite);
+                ent.TransformBy(m);
+                ts.Commit();
+            }
         }
 
         private static void CopyEntityTransformed(ObjectId e, Matrix3d m)
@@ -430,8 +432,8 @@ namespace CadTools
                 ts.AddNewlyCreatedDBObject(br, true);
 
                 // By constructor order, blockName is the displayed text and tag is the attribute
-                // tag.
-                AttributeReference att = new AttributeReference(p3d, blockName, tag, br.ObjectId);
+                // tag. The text takes the drawing's current text style.
+                AttributeReference att = new AttributeReference(p3d, blockName, tag, db.Textstyle);
                 // The offset of 0.5 is along X regardless of angle, and Z is set to 0.
                 att.Position = new Point3d(p3d.X + 0.5, p3d.Y, 0);
                 att.WidthFactor = 0.8;
@@ -461,11 +463,14 @@ namespace CadTools
             if (lwPath == "")
                 return false;
 
-            // This is an empty side database with no document. It is only read from.
-            Database destDb = new Database(false, true);
-            destDb.ReadDwgFile(lwPath, System.IO.FileShare.Read, true, null);
-            // This creates a block definition called name from the file's drawing content.
-            HostApplicationServices.WorkingDatabase.Insert(name, destDb, false);
+            // This is an empty side database with no document. It is only read from, and it is
+            // released once the block is defined.
+            using (Database destDb = new Database(false, true))
+            {
+                destDb.ReadDwgFile(lwPath, System.IO.FileShare.Read, true, null);
+                // This creates a block definition called name from the file's drawing content.
+                HostApplicationServices.WorkingDatabase.Insert(name, destDb, false);
+            }
 
             return true;
         }
@@ -548,26 +553,22 @@ namespace CadTools
                 // A non-entity id commits with no change.
                 if (ent != null)
                 {
-                    if (ent.ExtensionDictionary != ObjectId.Null)
-                    {
-                        // An entity that already has an extension dictionary is left untouched,
-                        // even for a new key. Leaving without Commit rolls back.
-                        return;
-                    }
-                    else
+                    // An extension dictionary the entity already has is reused, so a new key is
+                    // added beside the others and a key already there gets the new record.
+                    if (ent.ExtensionDictionary == ObjectId.Null)
                     {
                         //创建扩展字典
                         ent.CreateExtensionDictionary();
-                        //获取扩展字典ID
-                        ObjectId extID = ent.ExtensionDictionary;
-                        //打开扩展字典
-                        DBDictionary extDic = tran.GetObject(extID, OpenMode.ForWrite) as DBDictionary;
-                        //在扩展字典内添加XRecord
-                        extDic.SetAt(key, xr);
-                        // SetAt makes the Xrecord database-resident, and then it is registered
-                        // with the transaction.
-                        tran.AddNewlyCreatedDBObject(xr, true);
                     }
+                    //获取扩展字典ID
+                    ObjectId extID = ent.ExtensionDictionary;
+                    //打开扩展字典
+                    DBDictionary extDic = tran.GetObject(extID, OpenMode.ForWrite) as DBDictionary;
+                    //在扩展字典内添加XRecord
+                    extDic.SetAt(key, xr);
+                    // SetAt makes the Xrecord database-resident, and then it is registered with
+                    // the transaction.
+                    tran.AddNewlyCreatedDBObject(xr, true);
                 }
                 tran.Commit();
             }
@@ -611,7 +612,8 @@ namespace CadTools
 
 
 
-                    if (extDic != null)
+                    // GetAt throws for a key the dictionary lacks, so the key is looked up first.
+                    if (extDic != null && extDic.Contains(key))
                     {
                         // 获取拓展字典下单个Xrecord
                         ObjectId XrecordId = extDic.GetAt(key);

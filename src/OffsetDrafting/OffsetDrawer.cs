@@ -49,6 +49,7 @@ namespace OffsetDrafting
                     hatch = poly.GetOffsetCurves(0.8 * i)[0] as Polyline;
                     if (hatch.Area < poly.Area)
                     {
+                        hatch.Dispose();
                         hatch = poly.GetOffsetCurves(-0.8 * i)[0] as Polyline;
                     }
                 }
@@ -84,6 +85,8 @@ namespace OffsetDrafting
                         break;
                     }
                 }
+                // The ring is never added to the drawing, so it is released here.
+                hatch.Dispose();
             }
             PlotSettings.CommandRunner.ZoomPrevious();
         }
@@ -93,7 +96,8 @@ namespace OffsetDrafting
             // along poly, or nothing is drawn.
             int i = FindSegmentIndex(poly, p1);
             int j = FindSegmentIndex(poly, p2) + 1;
-            if (i == -1 || j == -1 || i > j) return;
+            // j is 0 when p2 is not found.
+            if (i == -1 || j == 0 || i > j) return;
             Polyline part = new Polyline();
             int k = 0;
             part.AddVertexAt(k, new Point2d(p1.X, p1.Y), 0, 0, 0);
@@ -104,11 +108,17 @@ namespace OffsetDrafting
             }
             part.AddVertexAt(++k, new Point2d(p2.X, p2.Y), 0, 0, 0);
             double len = part.Length;
-            // The source polyline is hidden only while the strips are drawn. An exception inside
-            // leaves it hidden.
+            // The source polyline is hidden only while the strips are drawn, and shown again even
+            // when drawing them fails.
             CadTools.DrawingDatabase.SetEntityVisible(poly.ObjectId, false);
-            DrawPolylineSegments(name, part, insert, dy);
-            CadTools.DrawingDatabase.SetEntityVisible(poly.ObjectId, true);
+            try
+            {
+                DrawPolylineSegments(name, part, insert, dy);
+            }
+            finally
+            {
+                CadTools.DrawingDatabase.SetEntityVisible(poly.ObjectId, true);
+            }
             Polyline line = new Polyline();
             line.Color = poly.Color;
             line.AddVertexAt(0, new Point2d(insert.X, insert.Y), 0, 0.6 * LayerMapping.LayerMapper.UnitFactor, 0.6 * LayerMapping.LayerMapper.UnitFactor);

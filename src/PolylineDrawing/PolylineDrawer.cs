@@ -135,9 +135,10 @@ namespace PolylineDrawing
                                     double radiusSum = firstRadius.Value + secondRadius.Value;
                                     double distance = secondPoint.DistanceTo(firstPoint);
                                     // The circles only meet when the sum of the radii is greater
-                                    // than the distance between the centres. Equal values are
-                                    // rejected too.
-                                    if (radiusSum <= distance)
+                                    // than the distance between the centres and their difference
+                                    // is smaller, so neither circle lies inside the other. Equal
+                                    // values are rejected too.
+                                    if (radiusSum <= distance || System.Math.Abs(firstRadius.Value - secondRadius.Value) >= distance)
                                     {
                                         editor.WriteMessage(ProtectionGuard.DecodeBase64Text("CgChbAlnpE65cCwAuY9/laROGk8AkPpRIQA="));
                                     }
@@ -345,6 +346,11 @@ namespace PolylineDrawing
                         {
                             editor.WriteMessage(ProtectionGuard.DecodeBase64Text("CgCUlgBOuXAAkPpRIQA="));
                         }
+                        // Two vertices at one place give no segment to set off from.
+                        else if (polyline.GetPoint3dAt(vertexCount - 2) == polyline.GetPoint3dAt(vertexCount - 1))
+                        {
+                            editor.WriteMessage(ProtectionGuard.DecodeBase64Text("CgCUlgBOuXAAkPpRIQA="));
+                        }
                         else
                         {
                             // OSMODE is read here and written back after the vertices are added.
@@ -364,9 +370,10 @@ namespace PolylineDrawing
                             double fromLast = polyline.GetPoint3dAt(vertexCount - 1).DistanceTo(firstPoint);
                             // Law of cosines: this gives the projection of the point along the
                             // last segment. The next line gives the perpendicular distance from
-                            // the previous vertex.
+                            // the previous vertex; for a point on the line, rounding can leave a
+                            // tiny negative square, which counts as 0.
                             double projection = (fromPrevious * fromPrevious + segmentLength * segmentLength - fromLast * fromLast) / (2 * segmentLength);
-                            double offset = System.Math.Sqrt(fromPrevious * fromPrevious - projection * projection);
+                            double offset = System.Math.Sqrt(System.Math.Max(0, fromPrevious * fromPrevious - projection * projection));
                             Point3d last = polyline.GetPoint3dAt(vertexCount - 1);
                             Point3d previous = polyline.GetPoint3dAt(vertexCount - 2);
                             double deltaX = previous.X - last.X;
@@ -396,10 +403,13 @@ namespace PolylineDrawing
                         if (side < 0)
                             turn = 1.5707963267948966;
                         double segmentLength = polyline.GetPoint3dAt(vertexCount - 2).DistanceTo(polyline.GetPoint3dAt(vertexCount - 1));
+                        // Two vertices at one place give no segment to set off from, so G is
+                        // not taken.
+                        if (segmentLength == 0) continue;
                         double fromPrevious = polyline.GetPoint3dAt(vertexCount - 2).DistanceTo(startPoint);
                         double fromLast = polyline.GetPoint3dAt(vertexCount - 1).DistanceTo(startPoint);
                         double projection = (fromPrevious * fromPrevious + segmentLength * segmentLength - fromLast * fromLast) / (2 * segmentLength);
-                        double offset = System.Math.Sqrt(fromPrevious * fromPrevious - projection * projection);
+                        double offset = System.Math.Sqrt(System.Math.Max(0, fromPrevious * fromPrevious - projection * projection));
                         Point3d last = polyline.GetPoint3dAt(vertexCount - 1);
                         Point3d previous = polyline.GetPoint3dAt(vertexCount - 2);
                         double deltaX = previous.X - last.X;
@@ -474,13 +484,10 @@ namespace PolylineDrawing
                                 }
                                 if (direction == 0)
                                 {
-                                    // Removing the first vertex is the same at the start end: the
-                                    // bulge on the new first vertex is cleared.
+                                    // Removing the first vertex takes its segment with it. The
+                                    // bulge on the new first vertex belongs to the segment that
+                                    // stays, so it is kept.
                                     polyline.RemoveVertexAt(0);
-                                    if (!(polyline.GetBulgeAt(0) == 0))
-                                    {
-                                        polyline.SetBulgeAt(0, 0);
-                                    }
                                     nextOptions.BasePoint = polyline.GetPoint3dAt(0);
                                 }
                                 transaction.Commit();
@@ -533,19 +540,19 @@ namespace PolylineDrawing
         }
 
         /// <summary>
-        /// The caller only calls this when radiusSum &gt; distance. One of the two intersection
-        /// points is chosen, on a side fixed by the order of first and second.
+        /// The caller only calls this when the circles meet. One of the two intersection points
+        /// is chosen, on a side fixed by the order of first and second.
         /// </summary>
         private Point3d IntersectCircles(Point3d first, Point3d second, double distance, double firstRadius, double secondRadius)
         {
             double firstOffset = (firstRadius * firstRadius + distance * distance - secondRadius * secondRadius) / (2 * distance);
             double secondOffset = (secondRadius * secondRadius + distance * distance - firstRadius * firstRadius) / (2 * distance);
-            // Distance from the centre line to the intersection point. This is NaN if firstOffset
-            // is larger than firstRadius.
+            // Distance from the centre line to the intersection point, whose foot lies firstOffset
+            // from first toward second.
             double height = System.Math.Sqrt(firstRadius * firstRadius - firstOffset * firstOffset);
-            double x = first.X + secondOffset * (second.X - first.X) / distance
+            double x = first.X + firstOffset * (second.X - first.X) / distance
                 + height * (second.Y - first.Y) / distance;
-            double y = first.Y + secondOffset * (second.Y - first.Y) / distance
+            double y = first.Y + firstOffset * (second.Y - first.Y) / distance
                 + height * (first.X - second.X) / distance;
             Point3d intersection = new Point3d(x, y, 0);
             return intersection;
@@ -596,7 +603,8 @@ namespace PolylineDrawing
             double degrees, minutes, seconds;
             double radians = 0.0;
             degrees = System.Math.Truncate(value);
-            minutes = System.Math.Truncate(((value - degrees) * 100.0));
+            // Rounded first, so 30.15, held as 30.1499999..., still gives 15 minutes.
+            minutes = System.Math.Truncate(System.Math.Round((value - degrees) * 100.0, 6));
             seconds = (((value - degrees) * 100.0) - minutes) * 100.0;
             radians = (degrees + (minutes / 60.0) + (seconds / 3600.0)) * System.Math.PI / 180;
             return radians;

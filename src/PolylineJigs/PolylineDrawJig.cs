@@ -269,14 +269,21 @@ namespace PolylineJigs
                 }
 
                 double dBaseLen = by.GetPoint3dAt(by.NumberOfVertices - 2).DistanceTo(by.GetPoint3dAt(by.NumberOfVertices - 1));
+                // Two vertices at one place give no line to set off from.
+                if (dBaseLen == 0)
+                {
+                    ed.WriteMessage(ProtectionGuard.DecodeBase64Text("CgCUlgBOuXAAkPpRIQA="));
+                    return;
+                }
                 double dToPrev = by.GetPoint3dAt(by.NumberOfVertices - 2).DistanceTo(ppr.Value);
                 double dToLast = by.GetPoint3dAt(by.NumberOfVertices - 1).DistanceTo(ppr.Value);
                 // By the law of cosines, dProjection is the distance along the base line from
                 // vertex N-2 to the foot of the picked point. dOffset is then the picked point's
                 // perpendicular distance from that line. For example, with base 4, dToPrev 5 and
-                // dToLast √17, dProjection is 4 and dOffset is 3.
+                // dToLast √17, dProjection is 4 and dOffset is 3. For a point on the line,
+                // rounding can leave a tiny negative square, which counts as 0.
                 double dProjection = (dToPrev * dToPrev + dBaseLen * dBaseLen - dToLast * dToLast) / (2 * dBaseLen);
-                double dOffset = Math.Sqrt(dToPrev * dToPrev - dProjection * dProjection);
+                double dOffset = Math.Sqrt(Math.Max(0, dToPrev * dToPrev - dProjection * dProjection));
 
                 int NCPts = by.NumberOfVertices;
                 Point3d lastseg = by.GetPoint3dAt(NCPts - 1);
@@ -319,10 +326,12 @@ namespace PolylineJigs
             }
 
             double dBaseLen = by.GetPoint3dAt(by.NumberOfVertices - 2).DistanceTo(by.GetPoint3dAt(by.NumberOfVertices - 1));
+            // Two vertices at one place give no line to set off from, so the shape stays open.
+            if (dBaseLen == 0) return;
             double dToPrev = by.GetPoint3dAt(by.NumberOfVertices - 2).DistanceTo(startPt);
             double dToLast = by.GetPoint3dAt(by.NumberOfVertices - 1).DistanceTo(startPt);
             double dProjection = (dToPrev * dToPrev + dBaseLen * dBaseLen - dToLast * dToLast) / (2 * dBaseLen);
-            double dOffset = Math.Sqrt(dToPrev * dToPrev - dProjection * dProjection);
+            double dOffset = Math.Sqrt(Math.Max(0, dToPrev * dToPrev - dProjection * dProjection));
 
             int NCPts = by.NumberOfVertices;
             Point3d lastseg = by.GetPoint3dAt(NCPts - 1);
@@ -398,7 +407,8 @@ namespace PolylineJigs
             double dDegrees, dMinutes, dSeconds;
             double dRadians = 0;
             dDegrees = Math.Truncate(dDms);
-            dMinutes = Math.Truncate((dDms - dDegrees) * 100);
+            // Rounded first, so 30.15, held as 30.1499999..., still gives 15 minutes.
+            dMinutes = Math.Truncate(Math.Round((dDms - dDegrees) * 100, 6));
             dSeconds = ((dDms - dDegrees) * 100 - dMinutes) * 100;
             dRadians = (dDegrees + dMinutes / 60 + dSeconds / 3600) * Math.PI / 180;
             return dRadians;

@@ -87,6 +87,8 @@ namespace PolylineMarking
                     // when the prompt is accepted as is. A negative value offsets to the other
                     // side.
                     gauge = Tools.GetXX.GetDouble(ProtectionGuard.DecodeBase64Text("CgCTj2VRvVumXigA/lZil1VTTU8pAAz/5l0tACAA81MrADoAIAA8ADEALgA0ADMANQA+AA=="), 1.435);
+                    // A cancel ends here, with the rail converted and styled but no second rail.
+                    if (gauge == Tools.GetXX.Dcancer) return;
                     // Only the first offset curve is used. The copy takes the source rail's layer
                     // and is tagged with the same entity name.
                     offsetRail = rail.GetOffsetCurves(gauge)[0] as Polyline2d;
@@ -225,6 +227,8 @@ namespace PolylineMarking
             ResultBuffer xdata = new ResultBuffer(new TypedValue((int)DxfCode.Text, entityName));
             CadTools.DrawingDatabase.SetExtensionRecord(polyline.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), xdata);
             double opening = Tools.GetXX.GetDouble(ProtectionGuard.DecodeBase64Text("CgCTj2VR8FM2lr1bpl4oAP5WYpdVU01PKQAM/+ZdLQAgAPNTKwA6AA=="));
+            // A cancel draws nothing and keeps the source.
+            if (opening == Tools.GetXX.Dcancer) return;
             // A zero opening removes the source polyline and draws nothing.
             if (opening == 0)
             {
@@ -314,19 +318,20 @@ namespace PolylineMarking
                 spacingY = spacingY * LayerMapper.UnitFactor;
                 if (!staggered)
                 {
-                    // The start corner is truncated toward zero to a multiple of 100. For example,
-                    // (1234.5, 987) becomes (1200, 900), so separate unstaggered grids line up.
-                    minPoint = new Point3d((int)(minPoint.X / 100) * 100, (int)(minPoint.Y / 100) * 100, 0);
+                    // The start corner is rounded down to a multiple of 100. For example, (1234.5,
+                    // 987) becomes (1200, 900) and (-150, 50) becomes (-200, 0), so separate
+                    // unstaggered grids line up.
+                    minPoint = new Point3d(Math.Floor(minPoint.X / 100) * 100, Math.Floor(minPoint.Y / 100) * 100, 0);
                 }
-                // The corner itself is added once here. Each column loop then adds points only
-                // after stepping y.
-                points.Add(minPoint);
-
                 double x = minPoint.X;
                 double y = minPoint.Y;
                 int column = 1;
                 while (x <= maxPoint.X)
                 {
+                    // Each column's starting point (the corner, or the half-step point of a
+                    // shifted column) is added here. The inner loop then adds points after
+                    // stepping y.
+                    points.Add(new Point3d(x, y, 0));
                     while (y <= maxPoint.Y)
                     {
                         // Staggered rows use twice the Y spacing, so alternate columns can sit
@@ -352,8 +357,9 @@ namespace PolylineMarking
                 }
                 LayerTable layerTable = transaction.GetObject(database.LayerTableId, OpenMode.ForRead) as LayerTable;
                 ObjectId layerId = ObjectId.Null;
-                // The layer is made current only if it already exists. The blocks and boundary are
-                // still assigned layerName either way.
+                // The layer is made current only if it already exists, and only then are the
+                // blocks and boundary put on it: a layer name the drawing lacks cannot be assigned,
+                // so they stay on the current layer.
                 if (layerTable.Has(layerName))
                 {
                     layerId = layerTable[layerName];
@@ -369,14 +375,14 @@ namespace PolylineMarking
                         reference.ScaleFactors = new Scale3d(LayerMapper.UnitFactor, LayerMapper.UnitFactor, LayerMapper.UnitFactor);
                         // Only staggered grids are rotated, by the shared base offset.
                         if (staggered) reference.Rotation = LayerMapper.BaseOffset;
-                        reference.Layer = layerName;
+                        if (!layerId.IsNull) reference.Layer = layerName;
 
                         ((BlockTableRecord)transaction.GetObject(database.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(reference);
                         transaction.AddNewlyCreatedDBObject(reference, true);
                     }
                 }
                 boundary = (Polyline)transaction.GetObject(boundary.ObjectId, OpenMode.ForWrite);
-                boundary.Layer = layerName;
+                if (!layerId.IsNull) boundary.Layer = layerName;
                 boundary.Linetype = linetype;
                 transaction.Commit();
             }
@@ -543,7 +549,8 @@ namespace PolylineMarking
             // A value of 1 asks for each elevation. A value of 2 picks it at random between two
             // bounds.
             double mode = Tools.GetXX.GetDouble(ProtectionGuard.DecodeBase64Text("eWLPkdiPL2ZVUypOoFLGWx//MQA9AFVTKk4b/zIAPQB5Ys+RIAA8ADEAPgA="),1);
-            if (mode == Tools.GetXX.Dcancer) return;
+            // Only modes 1 and 2 give an elevation, so any other answer ends like a cancel.
+            if (mode == Tools.GetXX.Dcancer || (mode != 1 && mode != 2)) return;
             double upperBound = 0, lowerBound = 0;
             if (mode == 2)
             {

@@ -85,7 +85,6 @@ namespace PolylineTools
                     tr.Commit();
                 }
             }
-            db.Dispose();
             return obj;
         }
 
@@ -165,7 +164,8 @@ namespace PolylineTools
             // This is the inverse of ToPackedDegrees. Example: 30.3045 gives 30 + 30/60 + 45/3600
             // = 30.5125°, which is then converted to radians.
             D = Math.Truncate(dStr);
-            M = Math.Truncate((dStr - D) * 100);
+            // Rounded first, so 30.15, held as 30.1499999..., still gives 15 minutes.
+            M = Math.Truncate(Math.Round((dStr - D) * 100, 6));
             S = ((dStr - D) * 100 - M) * 100;
             degree = (D + M / 60.0 + S / 3600.0) * Math.PI / 180.0;
             return degree;
@@ -188,15 +188,17 @@ namespace PolylineTools
         internal Polyline2d ConvertToPolyline2d(Polyline e)
         {
             Database db = HostApplicationServices.WorkingDatabase;
-            Transaction tr = db.TransactionManager.StartTransaction();
-
-            // The source is reopened for write inside this transaction, because Erase needs write
-            // access.
-            e = (Polyline)tr.GetObject(e.ObjectId, OpenMode.ForWrite);
-            Polyline2d pl = e.ConvertTo(false);
-            e.Erase();
-            // The erase is committed before the new entity is added to model space.
-            tr.Commit();
+            Polyline2d pl;
+            using (Transaction tr = db.TransactionManager.StartTransaction())
+            {
+                // The source is reopened for write inside this transaction, because Erase needs
+                // write access.
+                e = (Polyline)tr.GetObject(e.ObjectId, OpenMode.ForWrite);
+                pl = e.ConvertTo(false);
+                e.Erase();
+                // The erase is committed before the new entity is added to model space.
+                tr.Commit();
+            }
 
             CadTools.DrawingDatabase.AddEntityToCurrentSpace(pl);
             return pl;
@@ -248,6 +250,7 @@ namespace PolylineTools
             // The transaction is committed before the second prompt, so the linetype change is
             // kept whatever happens to the scale prompt.
             tr.Commit();
+            tr.Dispose();
 
             if (bEditLinetypescale)
             {
@@ -337,10 +340,9 @@ namespace PolylineTools
             // zero and Acos then yields NaN.
             double df_Angle1 = (df_LineStart_End * df_LineStart_End + df_LineEnd_Refer * df_LineEnd_Refer - df_LineStart_Refer * df_LineStart_Refer) / (2 * df_LineStart_End * df_LineEnd_Refer);
             df_Angle1 = Math.Acos(df_Angle1);
-            // The cross-product sign extends the result to 0..2π. A second reflection applies when
-            // the start lies to the right of the end.
+            // The cross-product sign extends the result to 0..2π: a left turn gives less than π and
+            // a right turn more, whichever way the line runs.
             if (CrossProductZ(pointStart, pointEnd, pointRefer) > 0) df_Angle1 = Math.PI * 2 - df_Angle1;
-            if (pointStart.X > pointEnd.X) df_Angle1 = Math.PI * 2 - df_Angle1;
             return df_Angle1;
         }
         //三点的夹角
@@ -352,7 +354,7 @@ namespace PolylineTools
             double df_Angle1 = (df_LineStart_End * df_LineStart_End + df_LineEnd_Refer * df_LineEnd_Refer - df_LineStart_Refer * df_LineStart_Refer) / (2 * df_LineStart_End * df_LineEnd_Refer);
             df_Angle1 = Math.Acos(df_Angle1);
             // The opposite sign test to AngleCounterClockwise, so the two results for the same
-            // points add to 2π when no other reflection applies.
+            // points add to 2π.
             if (CrossProductZ(pointStart, pointEnd, pointRefer) < 0) df_Angle1 = Math.PI * 2 - df_Angle1;
             return df_Angle1;
         }
@@ -405,8 +407,9 @@ namespace PolylineTools
             oo[0] = ProtectionGuard.DecodeBase64Text("CgCTj2VR/lZiX9Rri086XCAAMQAa/zwAU19NUjpO") + lh.ToString();
             oo[1] = lh;
             lh = Tools.GetXX.GetDouble(oo);
-            // check for user input
-            if (lh == Tools.GetXX.Dcancer) return;
+            // check for user input; a scale that is not a whole number ends here like a cancel,
+            // before anything is stored
+            if (lh == Tools.GetXX.Dcancer || lh != Math.Truncate(lh)) return;
            
             else
             {
@@ -430,8 +433,8 @@ namespace PolylineTools
             oo[1] = lh;
             lh = Tools.GetXX.GetDouble(oo);
 
-            // check for user input
-            if (lh == Tools.GetXX.Dcancer) return;
+            // check for user input; a unit that is not a whole number ends here like a cancel
+            if (lh == Tools.GetXX.Dcancer || lh != Math.Truncate(lh)) return;
             
             else
             {
@@ -539,8 +542,9 @@ namespace PolylineTools
                 ld_max_x = tempB.X;
                 ld_min_x = tempA.X;
             }
-            // If the point is beyond the two points' territory
-            if (tempC.X>= ld_max_x  || tempC.X <= ld_min_x)   return false; 
+            // If the point is beyond the two points' territory. The lower end is taken in and the
+            // upper left out, so a ray through a vertex counts one of its two edges.
+            if (tempC.X>= ld_max_x  || tempC.X < ld_min_x)   return false; 
             // Only edges below C can count, so the ray points toward -Y.
             if (tempC.Y<=ld_min_y ) return false; 
 

@@ -566,7 +566,8 @@ namespace ProfilePlot
             {
                 points.Add(profile[index]);
 
-                if (profile[index].X > nextBoundary)
+                // A gap between two points can span several boundaries, and each gets its point.
+                while (profile[index].X > nextBoundary)
                 {
                     Point2d2 splitPoint = new Point2d2();
                     // startDistance is set here on purpose, because InterpolateValue reads it.
@@ -972,13 +973,12 @@ namespace ProfilePlot
 
         /// <summary>
         /// Linear interpolation at startDistance between point index and the next point. The two X
-        /// values must differ. An index below 0 yields 0, and index 0 or the last index returns
-        /// that point's own value.
+        /// values must differ. An index below 0 yields 0, and the last index returns that point's
+        /// own value.
         /// </summary>
         private double InterpolateValue(int index)
         {
             if (index < 0) return 0;
-            else if (index == 0) return profile[0].Y;
             else if (index + 1 == profile.Length) return profile[index].Y;
             else
             {

@@ -17,8 +17,9 @@ namespace TableExport{
 		// 参数：行数，左上角的点，数据文件，分隔符，文字高度
 		public Table CreateTableFromCsv(int i, Point3d tp, string lastOpenFile, char js, double htxt){
 			if(!Tools.LicenseCheck.canuse) return null;
+			// The file is closed however the table building ends.
+			using(StreamReader sr=new StreamReader(lastOpenFile))
 			{
-				StreamReader sr=new StreamReader(lastOpenFile);
 				string rds=sr.ReadLine().ToString().Trim();
 				// The first line fixes the column count for the whole table.
 				string[] rd=rds.Split(js);
@@ -73,16 +74,18 @@ namespace TableExport{
 			ObjectIdCollection btrs=new ObjectIdCollection(objIds);
 			//写块
 			Database wblockdb=new Database();
-			// The bounding box minimum becomes the base point of the new drawing.
-			Db.Wblock(wblockdb,btrs,tmp01.Min,DuplicateRecordCloning.Replace);
-			
-			wblockdb.SaveAs(filename, DwgVersion.AC1021);
-			wblockdb.CloseInput(true);
-			//释放内存
-			wblockdb.Dispose();
+			try{
+				// The bounding box minimum becomes the base point of the new drawing.
+				Db.Wblock(wblockdb,btrs,tmp01.Min,DuplicateRecordCloning.Replace);
+				
+				wblockdb.SaveAs(filename, DwgVersion.AC1021);
+				wblockdb.CloseInput(true);
+			}finally{
+				//释放内存
+				wblockdb.Dispose();
+			}
+			// Db is the open drawing's own database, so it stays open.
 			Tools.GetXX.WriteMessage(Protection.ProtectionGuard.DecodeBase64Text("8l0QYp9S3U9YWzBSIAA=")+filename);
-			Db.CloseInput(true);
-			Db.Dispose();
 		}
 		
 		public string PromptForFilePath(string s, string lastOpenFile){

@@ -413,7 +413,12 @@ namespace cad
             // int.Parse throws on empty or non-integer scale text.
             geneDMT.Ratio = int.Parse( textBoxScale2.Text );
             geneDMT.Scale = int.Parse( textBoxScale1.Text );
-            if( checkedListBoxType.SelectedItems.Count == 0 ) return;
+            // Without a chosen type the form comes back, so the user can choose one and draw.
+            if( checkedListBoxType.SelectedItems.Count == 0 )
+            {
+                this.Show();
+                return;
+            }
             string type = checkedListBoxType.SelectedItem.ToString();
             // The drawing type is the third space-separated field of the list entry, so each entry
             // needs at least three fields; for "a b c" this gives "c".
@@ -434,8 +439,8 @@ namespace cad
                 geneDMT.LabelPrefix = textBoxSavePath.Text.Substring( 0, n + 1 );
                 string n1 = textBoxSavePath.Text.Substring( n + 1 );
                 // The last four characters are dropped as the extension, e.g. "road.dwg" gives
-                // "road". A name shorter than four characters throws.
-                geneDMT.Suffix = n1.Substring( 0, n1.Length - 4 );
+                // "road". A shorter name, as when the save dialog was cancelled, gives "".
+                geneDMT.Suffix = n1.Substring( 0, System.Math.Max( 0, n1.Length - 4 ) );
             }
             if( radioButtonDrawLast.Checked )
                 geneDMT.UseCurveStyle = true;
@@ -508,18 +513,20 @@ namespace cad
                 int size = 0;
                 while( theReader.ReadLine() != null ) size++;
                 theReader.Close();
-                System.IO.StreamReader theReader1 = new System.IO.StreamReader( tnamel );
-                DoubleTypes.Point2d2[] puntoPred = new DoubleTypes.Point2d2[size];
-                for( int i = 0; i < size; i++ )
+                // The reader is closed even when a line does not parse.
+                using( System.IO.StreamReader theReader1 = new System.IO.StreamReader( tnamel ) )
                 {
-                    string line = theReader1.ReadLine();
-                    string[] fields = line.Split( ',' );
-                    puntoPred[i].X = double.Parse( fields[0] );
-                    puntoPred[i].Y = double.Parse( fields[1] );
+                    DoubleTypes.Point2d2[] puntoPred = new DoubleTypes.Point2d2[size];
+                    for( int i = 0; i < size; i++ )
+                    {
+                        string line = theReader1.ReadLine();
+                        string[] fields = line.Split( ',' );
+                        puntoPred[i].X = double.Parse( fields[0] );
+                        puntoPred[i].Y = double.Parse( fields[1] );
 
+                    }
+                    geneDMT.Profile = puntoPred;
                 }
-                geneDMT.Profile = puntoPred;
-                theReader1.Close();
             }
             this.Show();
         }

@@ -37,11 +37,14 @@ namespace cad
             PolylineTools.PolylineUtilities.LoadDrawingSettings();
             PolylineTools.PolylineUtilities.SetModeMacro();
             DocumentCollection acDocMgr = Application.DocumentManager;
-            // Handlers are added on each activation without removing earlier ones, so a document
-            // activated more than once gets them several times.
+            // Handlers are removed before they are added, so a document activated more than once
+            // still has each of them once.
+            acDocMgr.MdiActiveDocument.CommandWillStart -= new CommandEventHandler(MdiActiveDocument_CommandWillStart);
             acDocMgr.MdiActiveDocument.CommandWillStart += new CommandEventHandler(MdiActiveDocument_CommandWillStart);
+            acDocMgr.MdiActiveDocument.CommandEnded -= new CommandEventHandler(MdiActiveDocument_CommandEnded);
             acDocMgr.MdiActiveDocument.CommandEnded += new CommandEventHandler(MdiActiveDocument_CommandEnded);
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
+            ed.PointMonitor -= new PointMonitorEventHandler(ed_PointMonitor);
             ed.PointMonitor += new PointMonitorEventHandler(ed_PointMonitor);
         }
 
@@ -97,6 +100,7 @@ namespace cad
                     e.AppendToolTipText(string.Format(Protection.ProtectionGuard.DecodeBase64Text("CgAwV2lye3wrUjoAewAwAH0A"), value.Value));
                     break;
                 }
+                rb.Dispose();
             }
         }
     }

@@ -87,8 +87,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         readonly Dictionary<string, ObjectId> entries = new Dictionary<string, ObjectId>();
         public ObjectId SetAt(string key, DBObject value) { return entries[key] = Database.Register(value); }
-        /// <summary>The id under the key, or ObjectId.Null when there is none.</summary>
-        public ObjectId GetAt(string key) { ObjectId id; entries.TryGetValue(key, out id); return id; }
+        public bool Contains(string key) { return entries.ContainsKey(key); }
+        /// <summary>The id under the key; a key the dictionary lacks throws, as in AutoCAD.</summary>
+        public ObjectId GetAt(string key)
+        {
+            if (!entries.ContainsKey(key)) throw new Autodesk.AutoCAD.Runtime.Exception("eKeyNotFound");
+            return entries[key];
+        }
     }
 
     public struct TypedValue
@@ -113,6 +118,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class LayerTableRecord : SymbolTableRecord { }
     public class LinetypeTableRecord : SymbolTableRecord { }
+    public class TextStyleTableRecord : SymbolTableRecord { }
 
     public class SymbolTable : DBObject, IEnumerable
     {
@@ -167,6 +173,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         readonly Dictionary<long, DBObject> objects = new Dictionary<long, DBObject>();
         long nextHandle = 1;
+        bool disposed;
 
         public Database() : this(true, true) { }
         public Database(bool buildDefaultDrawing, bool noDocument)
@@ -178,6 +185,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             CurrentSpaceId = ((BlockTable)Lookup(BlockTableId)).Add(new BlockTableRecord { Name = BlockTableRecord.ModelSpace });
             Clayer = ((LayerTable)Lookup(LayerTableId)).Add(new LayerTableRecord { Name = "0" });
             ((LinetypeTable)Lookup(LinetypeTableId)).Add(new LinetypeTableRecord { Name = "Continuous" });
+            Textstyle = Register(new TextStyleTableRecord { Name = "Standard" });
         }
 
         public TransactionManager TransactionManager { get; private set; }
@@ -186,6 +194,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId LinetypeTableId { get; private set; }
         public ObjectId CurrentSpaceId { get; private set; }
         public ObjectId Clayer { get; set; }
+        /// <summary>The current text style.</summary>
+        public ObjectId Textstyle { get; private set; }
         /// <summary>The file this drawing was read from or saved to; "" for a new one.</summary>
         public string Filename { get; internal set; } = "";
 
@@ -213,6 +223,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal DBObject Lookup(ObjectId id)
         {
             DBObject obj;
+            if (disposed) throw new ObjectDisposedException("Database");
             if (id.Db != this || !objects.TryGetValue(id.Handle, out obj))
                 throw new Autodesk.AutoCAD.Runtime.Exception("eUnknownHandle");
             return obj;
@@ -265,8 +276,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public void CloseInput(bool closeFile) { }
-        /// <summary>Nothing to free: the plug-in disposes the working database and goes on using it.</summary>
-        public void Dispose() { }
+        /// <summary>Ends the database's use: its objects can no longer be opened.</summary>
+        public void Dispose() { disposed = true; }
     }
 
     public class HostApplicationServices

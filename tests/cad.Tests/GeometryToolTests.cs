@@ -84,6 +84,20 @@ namespace cad.Tests
             Assert.Single(Cad.ModelSpace());
         }
 
+        // The perpendicular keyword J, with the cursor's vertex at the origin: a point on the line of the last segment, and a last
+        // vertex where the cursor's lies. Both leave finite vertices.
+        [Theory]
+        [InlineData("20,0\n10,10\n", "20,0 10,10 0,0")]
+        [InlineData("10,0\n0,0\n", "10,0 0,0")]
+        public void MypolyPerpendicularKeywordKeepsTheVerticesFinite(string points, string vertices)
+        {
+            Cad.Reset();
+            MainClass main = Cad.NewMainClass();
+            Cad.Run(points + Cad.Hidden("SgA=") + "\n5,5\n\n", main.MyPolyJig);
+            Polyline pl = Cad.ModelSpace().OfType<Polyline>().Single();
+            Assert.Equal(vertices, string.Join(" ", Enumerable.Range(0, pl.NumberOfVertices).Select(i => pl.GetPoint2dAt(i).X + "," + pl.GetPoint2dAt(i).Y)));
+        }
+
         // The angle-and-distance keyword: the point at a D.MMSS angle from the back-direction (its azimuth) and a distance. The
         // moving vertex is at the origin, the fixed one at (x, y); 180 and 10 go on straight to -2(x, y).
         [Theory]
@@ -95,6 +109,7 @@ namespace cad.Tests
         [InlineData(-5, 0, 180, 10, 0)]
         [InlineData(0, 5, 90, 10, 0)]
         [InlineData(0, 5, 30.1530, 5.0390, 8.6376)]
+        [InlineData(0, 5, 30.15, 5.0377, 8.6384)]
         public void JigAngleKeywordTurnsTheDmsAngleFromTheAzimuth(double x, double y, double dms, double ex, double ey)
         {
             Cad.Reset();

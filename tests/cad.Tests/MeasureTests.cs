@@ -49,10 +49,11 @@ namespace cad.Tests
         }
 
         [Fact]
-        public void LiangsuanPrintsTheDistanceBetweenTwoPicks()
+        public void LiangsuanPrintsTheDistanceBetweenTwoPicksAndNothingOnCancel()
         {
             MainClass main = Start(2, 1000);
             Assert.EndsWith("50.000", Cad.Run("\n0,0\n30,40\n", main.LiangSuan));
+            Assert.DoesNotContain(Cad.Hidden("2Y8kTrlw9JWEdp5bMFfdjbt5Ok4gAA=="), Cad.Run("\n^C\n", main.LiangSuan));
         }
 
         [Theory]

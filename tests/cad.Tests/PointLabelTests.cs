@@ -70,6 +70,7 @@ namespace cad.Tests
             BlockReference b = Blocks().Single();
             Assert.Equal(new Point3d(10, 20, 12.34), b.Position);
             Assert.Equal("12.34", Label(b).TextString);
+            Assert.Equal(Cad.Db.Textstyle, Label(b).TextStyleId);
         }
 
         [Theory]
@@ -90,7 +91,7 @@ namespace cad.Tests
             MainClass main = Start(ElevationBlock);
             Cad.Run("1\n1,1\n2\n3,3\n^C\n4,4\n", main.RunBgcTool);
             Assert.Single(Blocks());
-            foreach (string answers in new[] { "^C\n", "2\n^C\n", "2\n12\n^C\n", "2\n12\n10\n^C\n1,1\n" })
+            foreach (string answers in new[] { "^C\n", "2\n^C\n", "2\n12\n^C\n", "2\n12\n10\n^C\n1,1\n", "3\n1,1\n" })
                 Cad.Run(answers, main.RunBgcTool);
             Assert.Single(Blocks());
         }
@@ -137,19 +138,23 @@ namespace cad.Tests
         }
 
         [Fact]
-        public void ASecondTagKeepsTheFirstExtensionRecord()
+        public void ASecondTagReplacesTheFirstAndOtherKeysStayBesideIt()
         {
             MainClass main = Start();
             Line line = Cad.Add(new Line(new Point3d(0, 0, 0), new Point3d(10, 0, 0)));
+            CadTools.DrawingDatabase.SetExtensionRecord(line.ObjectId, "other", new ResultBuffer(new TypedValue(1, "kept")));
             Cad.Run("5,0\nroad\n5,0\nriver\n", () => { main.setname(); main.setname(); });
             var record = CadTools.DrawingDatabase.GetExtensionRecord(line.ObjectId, Cad.Hidden("RQBuAHQAaQB0AHkATgBhAG0AZQA=")).Cast<TypedValue>();
-            Assert.Equal("road", record.Single().Value);
+            Assert.Equal("river", record.Single().Value);
+            Assert.Equal("kept", CadTools.DrawingDatabase.GetExtensionRecord(line.ObjectId, "other").Cast<TypedValue>().Single().Value);
+            Assert.Null(CadTools.DrawingDatabase.GetExtensionRecord(line.ObjectId, "missing"));
         }
 
         [Fact]
         public void TcblockFillsADrawnBoundaryWithTheFixedBlockOnA100GridAndErasesIt()
         {
             MainClass main = Start(Cad.Hidden("YQBjAGYAZwB3AA=="));
+            Cad.AddRecord(Cad.Db.LayerTableId, new LayerTableRecord { Name = Cad.Hidden("dABrAA==") });
             Cad.Run("L\nB\n4\n120,120\n480,120\n480,480\n120,480\n\n", main.TcBlock);
             Assert.Empty(Cad.ModelSpace().OfType<Polyline>());
             Assert.Equal(9, Blocks().Length);
@@ -158,7 +163,7 @@ namespace cad.Tests
 
         [Theory]
         [InlineData(false, "120,120 490,120 120,490", "200,200 200,300 200,400 300,200 300,300 400,200")]
-        [InlineData(true, "120,120 480,120 480,480 120,480", "220,320 320,420 420,320")]
+        [InlineData(true, "120,120 480,120 480,480 120,480", "120,320 220,320 320,220 320,420 420,320")]
         public void InsertBlockGridKeepsTheGridPointsInsideTheBoundary(bool staggered, string boundary, string expected)
         {
             Start("blk");

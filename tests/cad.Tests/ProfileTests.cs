@@ -37,17 +37,20 @@ namespace cad.Tests
             return main;
         }
 
-        /// <summary>Runs dmhz: picks the first drawing type, scales 1:1000 and 1:500, then clicks the buttons.</summary>
+        /// <summary>Runs dmhz: picks the first drawing type, scales 1:1000 and 1:500, then clicks the buttons (or checks
+        /// the radio buttons) named; any other dialog is cancelled.</summary>
         static string Dmhz(MainClass main, string answers, params string[] buttons)
         {
             return Cad.Run(answers, () => Dialogs.Drive(main.ShowDmtDialog, f =>
             {
+                if (!(f is FormDMT)) { f.Close(); return; }
                 CheckedListBox types = (CheckedListBox)Get(f, "checkedListBoxType");
                 types.SetItemChecked(0, true);
                 types.SelectedIndex = 0;
                 ((TextBox)Get(f, "textBoxScale2")).Text = "1000";
                 ((TextBox)Get(f, "textBoxScale1")).Text = "500";
-                foreach (string b in buttons) ((Button)Get(f, b)).PerformClick();
+                foreach (string b in buttons)
+                    if (Get(f, b) is RadioButton) ((RadioButton)Get(f, b)).Checked = true; else ((Button)Get(f, b)).PerformClick();
                 if (!f.IsDisposed) f.Close();
             }));
         }
@@ -71,8 +74,9 @@ namespace cad.Tests
                 "RwBvAG4AZwBMAGkAWgBoAHUAYQBuAGcA", "WgBoAGkAWABpAGEAbgBRAHUAWABpAGEAbgBaAGgAbwBuAGcARABpAGEAbgA=", "SgBpAGEAbgBKAHUA",
                 "WgBoAHUAYQBuAGcASABhAG8AWgBoAHUAYQBuAEoAaQBhAG8A", "VAB1AFoAaABpAFoAaABhAG4AZwBTAGgAdQA=" };
             File.WriteAllLines(Template, new[] { "test", kinds.Length.ToString() }.Concat(kinds.Select((k, i) => DecodeBase64Text(k) + ",10," + (i * 20))));
-            // After loading: the insertion point, then the vertex name prefix that the vertex-angle row asks for.
-            try { Dmhz(main, Load + "0,-500\nJD\n", "button2", "button1"); }
+            // After loading: the insertion point, then the vertex name prefix that the vertex-angle row asks for. Drawing to a new
+            // file whose save dialog was cancelled draws as well.
+            try { Dmhz(main, Load + "0,-500\nJD\n", "button2", "radioButtonSaveToNew", "button1"); }
             finally { File.WriteAllText(Template, shipped); }
             var ms = Cad.ModelSpace();
             // The value curve (the fourth row, placed at 10,60 from the insertion point) runs through the five profile points.
@@ -99,21 +103,25 @@ namespace cad.Tests
             ProfilePlotter p = Plotter();
             Assert.Equal(new[] { 0, 0, 1, 2, 4, 4 }, new[] { -5, 0, 100, 150, 300, 400.0 }.Select(d => (int)Call(p, "FindIndex", d)));
             Set(p, "startDistance", 100.0);
-            Assert.Equal(new[] { 0, 10, 13.25, 20 }, new[] { -1, 0, 1, 4 }.Select(i => (double)Call(p, "InterpolateValue", i)));
+            Assert.Equal(new[] { 0, 13.25, 20 }, new[] { -1, 1, 4 }.Select(i => (double)Call(p, "InterpolateValue", i)));
+            Set(p, "startDistance", 20.0);
+            Assert.Equal(11, (double)Call(p, "InterpolateValue", 0), 9);
         }
 
         [Theory]
-        [InlineData(0, 0, new double[] { 0, 50, 100, 150, 200, 250, 300 }, 13.25)]
-        [InlineData(0, 30, new double[] { 0, 50, 100, 150, 230, 250, 300 }, 13.25)]
-        [InlineData(60, 0, new double[] { 0, 50, 150, 160, 250, 260, 300 }, 13.9)]
-        public void SplitIntoSegmentsAddsAPointAtEachPageEnd(double offset, double gap, double[] xs, double firstEndValue)
+        [InlineData(0, 0, 100, new double[] { 0, 50, 100, 150, 200, 250, 300 }, 13.25)]
+        [InlineData(0, 30, 100, new double[] { 0, 50, 100, 150, 230, 250, 300 }, 13.25)]
+        [InlineData(60, 0, 100, new double[] { 0, 50, 150, 160, 250, 260, 300 }, 13.9)]
+        [InlineData(0, 0, 40, new double[] { 0, 40, 50, 80, 120, 150, 160, 200, 240, 250, 280, 300 }, 12)]
+        public void SplitIntoSegmentsAddsAPointAtEachPageEnd(double offset, double gap, double length, double[] xs, double firstEndValue)
         {
             ProfilePlotter p = Plotter();
+            Set(p, "segmentLength", length);
             Set(p, "gapMode", gap > 0 ? 1.0 : 0.0);
             Set(p, "segmentGap", gap);
             Call(p, "SplitIntoSegments", offset);
             Assert.Equal(xs, Xs(p));
-            Assert.Equal(firstEndValue, ((Point2d2[])Get(p, "profile")).Single(q => q.X == offset + 100).Y, 9);
+            Assert.Equal(firstEndValue, ((Point2d2[])Get(p, "profile")).Single(q => q.X == offset + length).Y, 9);
         }
 
         [Theory]

@@ -77,10 +77,13 @@ namespace cad.Tests
         }
 
         [Fact]
-        public void FwUStepWithANegativeOpeningPutsTheCopiesOnTheLeft()
+        public void FwUStepWithANegativeOpeningPutsTheCopiesOnTheLeftAndACancelDrawsNone()
         {
             Run(m => m.DrawFW, "6\n0,0\n10,0\n\n-2.5\n");
             Assert.Equal(new[] { "0,1 10,1", "0,2 10,2" }, Cad.ModelSpace().OfType<Polyline>().Skip(1).Select(Verts));
+            // A cancelled opening draws no copy and keeps the source.
+            Run(m => m.DrawFW, "6\n0,0\n10,0\n\n^C\n");
+            Assert.Equal("0,0 10,0", Verts(Cad.ModelSpace().OfType<Polyline>().Single()));
         }
 
         [Theory]
@@ -98,6 +101,7 @@ namespace cad.Tests
         [InlineData(11, Square, "nU/Ua4tPtW0ebQ==", "i0,0,0@5 i0,10,0@3 i10,10,0@1 i10,0,0@-1", 4)]
         [InlineData(12, Square, "bFHvjRZiwZTvjWVo", "i0,0,0@5 i0,10,0@3 i10,10,0@1 i10,0,0@-1", 2)]
         [InlineData(13, "0,0\n20,0\n\n\n2\n", "nU/Ua4tPwZTvjQ==", "", 4)]
+        [InlineData(13, "0,0\n20,0\n\n\n^C\n", "nU/Ua4tPwZTvjQ==", "", 1)]
         public void GlKinds(int kind, string more, string type, string sig, int entities)
         {
             Kind(m => m.DrawGongLu, kind + "\n" + more, type, sig, entities);
@@ -169,8 +173,13 @@ namespace cad.Tests
 
         [Theory]
         [InlineData("VwA=", "0,0\n10,0\n{0}\n90.3\n5\n\n", "0,0 10,0 10.04,5")]
+        [InlineData("VwA=", "0,0\n10,0\n{0}\n30.15\n1000\n\n", "0,0 10,0 -853.84,503.77")]
+        [InlineData("QgA=", "0,0\n10,0\n{0}\n0,0\n5\n4,0\n3\n\n", "0,0 10,0 4,-3")]
+        [InlineData("QgA=", "0,0\n10,0\n{0}\n0,0\n5\n1,0\n1\n\n", "0,0 10,0")]
         [InlineData("RQA=", "0,0\n10,0\n{0}\n5\n\n", "0,0 10,0 15,0")]
         [InlineData("SgA=", "0,0\n10,0\n{0}\n13,5\n\n", "0,0 10,0 10,5 13,5")]
+        [InlineData("SgA=", "0,0\n10,10\n{0}\n3,3\n\n", "0,0 10,10 10,10 3,3")]
+        [InlineData("SgA=", "0,0\n10,0\n10,0\n{0}\n13,5\n\n", "0,0 10,0 10,0")]
         [InlineData("RwA=", "0,0\n10,0\n10,10\n{0}\n", "0,0 10,0 10,10 0,10 closed")]
         [InlineData("QwA=", "0,0\n10,0\n10,10\n{0}\n", "0,0 10,0 10,10 closed")]
         [InlineData("VQA=", "0,0\n10,0\n10,10\n{0}\n{0}\n\n", "0,0 10,0")]
@@ -194,6 +203,14 @@ namespace cad.Tests
         public void GetBearingQuadrants(double dx, double dy, double halfTurns)
         {
             Assert.Equal(halfTurns * Math.PI, PolylineTools.PolylineUtilities.GetBearing(new Point3d(2, 3, 0), new Point3d(2 + dx, 3 + dy, 0)), 9);
+        }
+
+        [Fact]
+        public void AngleCounterClockwiseTellsALeftTurnWhicheverWayTheLineRuns()
+        {
+            PolylineTools.PolylineUtilities u = new PolylineTools.PolylineUtilities();
+            Assert.Equal(Math.PI / 2, u.AngleCounterClockwise(new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 10, 0)), 9);
+            Assert.Equal(Math.PI / 2, u.AngleCounterClockwise(new Point3d(10, 10, 0), new Point3d(0, 10, 0), new Point3d(0, 0, 0)), 9);
         }
     }
 }
