@@ -94,8 +94,7 @@ namespace cad.Tests
             Cad.Reset();
             MainClass main = Cad.NewMainClass();
             Cad.Run(points + Cad.Hidden("SgA=") + "\n5,5\n\n", main.MyPolyJig);
-            Polyline pl = Cad.ModelSpace().OfType<Polyline>().Single();
-            Assert.Equal(vertices, string.Join(" ", Enumerable.Range(0, pl.NumberOfVertices).Select(i => pl.GetPoint2dAt(i).X + "," + pl.GetPoint2dAt(i).Y)));
+            Assert.Equal(vertices, Cad.Verts(Cad.ModelSpace().OfType<Polyline>().Single()));
         }
 
         // The angle-and-distance keyword: the point at a D.MMSS angle from the back-direction (its azimuth) and a distance. The

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -41,12 +40,6 @@ namespace cad.Tests
             return rb == null ? null : (string)rb.Cast<TypedValue>().First().Value;
         }
 
-        static string Verts(Polyline pl)
-        {
-            return string.Join(" ", Enumerable.Range(0, pl.NumberOfVertices).Select(i => pl.GetPoint2dAt(i))
-                .Select(p => string.Format(CultureInfo.InvariantCulture, "{0:0.##},{1:0.##}", p.X, p.Y))) + (pl.Closed ? " closed" : "");
-        }
-
         /// <summary>A menu kind: the commands it sends, the entities it leaves, one of them tagged with its role.</summary>
         static void Kind(Func<MainClass, Action> command, string answers, string type, string sig, int entities)
         {
@@ -62,7 +55,7 @@ namespace cad.Tests
             Polyline[] pl = Cad.ModelSpace().OfType<Polyline>().ToArray();
             string twin = Cad.Hidden("eAA=") + (int.Parse(Cad.Hidden("eAA1ADkA").Substring(1)) + 1);
             Assert.Equal(new[] { Cad.Hidden("SgBNAEQA"), twin, Cad.Hidden("nU/Ua4tP9FaZWA==") }, new[] { pl[0].Layer, pl[0].Linetype, Role(pl[0]) });
-            Assert.Equal("0,-2 12,-2 12,10", Verts(pl[1]));
+            Assert.Equal("0,-2 12,-2 12,10", Cad.Verts(pl[1]));
             Assert.Equal(Cad.Hidden("YwBvAG4AdABpAG4AdQBvAHUAcwA="), pl[1].Linetype);
         }
 
@@ -80,10 +73,10 @@ namespace cad.Tests
         public void FwUStepWithANegativeOpeningPutsTheCopiesOnTheLeftAndACancelDrawsNone()
         {
             Run(m => m.DrawFW, "6\n0,0\n10,0\n\n-2.5\n");
-            Assert.Equal(new[] { "0,1 10,1", "0,2 10,2" }, Cad.ModelSpace().OfType<Polyline>().Skip(1).Select(Verts));
+            Assert.Equal(new[] { "0,1 10,1", "0,2 10,2" }, Cad.ModelSpace().OfType<Polyline>().Skip(1).Select(Cad.Verts));
             // A cancelled opening draws no copy and keeps the source.
             Run(m => m.DrawFW, "6\n0,0\n10,0\n\n^C\n");
-            Assert.Equal("0,0 10,0", Verts(Cad.ModelSpace().OfType<Polyline>().Single()));
+            Assert.Equal("0,0 10,0", Cad.Verts(Cad.ModelSpace().OfType<Polyline>().Single()));
         }
 
         [Theory]
@@ -115,7 +108,7 @@ namespace cad.Tests
             Assert.Equal(new[] { Cad.Hidden("RABNAFQAWgA="), Cad.Hidden("J1mcZWFX") }, new[] { top.Layer, Role(top) });
             Polyline[] marks = Cad.ModelSpace().OfType<Polyline>().ToArray();
             Assert.Equal(10, marks.Length);
-            Assert.Equal("2,0 2,1|4,0 4,5", Verts(marks[0]) + "|" + Verts(marks[1]));
+            Assert.Equal("2,0 2,1|4,0 4,5", Cad.Verts(marks[0]) + "|" + Cad.Verts(marks[1]));
         }
 
         [Fact]
@@ -145,7 +138,7 @@ namespace cad.Tests
             Run(m => () => { LayerMapper.UnitFactor = 0.25; m.drawpline(); m.drawSame(); Cad.Add(picked2d); m.drawSame(); },
                 "L1|c|2|T1\n0,0\n10,0\n\n\n" + "5,0\n0,5\n10,5\n\n\n" + "5,20\n0,25\n10,25\n\n\n");
             Polyline[] pl = Cad.ModelSpace().OfType<Polyline>().ToArray();
-            Assert.Equal("0,5 10,5", Verts(pl[1]));
+            Assert.Equal("0,5 10,5", Cad.Verts(pl[1]));
             Assert.Equal(new object[] { "L1", "c", 0.5, "T1" }, new object[] { pl[1].Layer, pl[1].Linetype, pl[1].ConstantWidth, Role(pl[1]) });
             Assert.Equal(0.5, pl[2].ConstantWidth);
         }
@@ -189,7 +182,7 @@ namespace cad.Tests
             Cad.Reset();
             Polyline pl = null;
             Cad.Run(string.Format(answers, Cad.Hidden(keyword)), () => pl = new PolylineDrawing.PolylineDrawer().DrawPolyline("L1", "c"));
-            Assert.Equal(vertices, Verts(pl));
+            Assert.Equal(vertices, Cad.Verts(pl));
         }
 
         [Theory]
