@@ -20,9 +20,9 @@ namespace OffsetDrafting
 
         public void ProcessSelectedEntity()
         {
-            Entity doc = Tools.GetXX.PickEntity(Protection.ProtectionGuard.DecodeBase64Text("CZDpYlAATABJAE4ARQA="), typeof(Polyline), typeof(Polyline2d));
-            if (doc is Polyline) TrimOffsets(doc as Polyline, 6);
-            if (doc is Polyline2d) TrimOffsets(PolylineTools.PolylineUtilities.ConvertToPolyline(doc.ObjectId), 6);
+            Entity entity = Tools.GetXX.PickEntity(Protection.ProtectionGuard.DecodeBase64Text("CZDpYlAATABJAE4ARQA="), typeof(Polyline), typeof(Polyline2d));
+            if (entity is Polyline) TrimOffsets(entity as Polyline, 6);
+            if (entity is Polyline2d) TrimOffsets(PolylineTools.PolylineUtilities.ConvertToPolyline(entity.ObjectId), 6);
 
         }
         public double ExtendDistance
@@ -40,17 +40,17 @@ namespace OffsetDrafting
                 new Point3d(min.X - 5, min.Y - 5, 0), new Point3d(max.X + 5, max.Y + 5, 0) });
             for (int i = 1; i <= offsetCount; i++)
             {
-                Polyline hatch = null;
+                Polyline ring = null;
                 try
                 {
                     // Offset distance grows by 0.8 per ring, e.g. ring 3 is 2.4. If the positive
                     // side gives a smaller area, the negative side is used instead, so each ring
                     // encloses the source.
-                    hatch = poly.GetOffsetCurves(0.8 * i)[0] as Polyline;
-                    if (hatch.Area < poly.Area)
+                    ring = poly.GetOffsetCurves(0.8 * i)[0] as Polyline;
+                    if (ring.Area < poly.Area)
                     {
-                        hatch.Dispose();
-                        hatch = poly.GetOffsetCurves(-0.8 * i)[0] as Polyline;
+                        ring.Dispose();
+                        ring = poly.GetOffsetCurves(-0.8 * i)[0] as Polyline;
                     }
                 }
                 catch
@@ -59,24 +59,24 @@ namespace OffsetDrafting
                     PlotSettings.CommandRunner.ZoomPrevious();
                     return;
                 }
-                for (int icount = 0; icount < hatch.NumberOfVertices; icount++)
+                for (int icount = 0; icount < ring.NumberOfVertices; icount++)
                 {
-                    Point3d aa = hatch.GetPoint3dAt(icount);
-                    Point3d bb;
+                    Point3d edgeStart = ring.GetPoint3dAt(icount);
+                    Point3d edgeEnd;
                     // The last vertex pairs with vertex 0, so the closing edge is processed too.
-                    if (icount == hatch.NumberOfVertices - 1)
+                    if (icount == ring.NumberOfVertices - 1)
                     {
-                        bb = hatch.GetPoint3dAt(0);
+                        edgeEnd = ring.GetPoint3dAt(0);
                     }
                     else
                     {
-                        bb = hatch.GetPoint3dAt(icount + 1);
+                        edgeEnd = ring.GetPoint3dAt(icount + 1);
                     }
                     try
                     {
                         PlotSettings.CommandRunner.RunCommand(false, new object[] { Protection.ProtectionGuard.DecodeBase64Text("VABSAEkATQA="),
                             poly.ObjectId, "", Protection.ProtectionGuard.DecodeBase64Text("RgA="),
-                            aa, bb, "", "" });
+                            edgeStart, edgeEnd, "", "" });
                     } 
                     catch
                     {
@@ -86,7 +86,7 @@ namespace OffsetDrafting
                     }
                 }
                 // The ring is never added to the drawing, so it is released here.
-                hatch.Dispose();
+                ring.Dispose();
             }
             PlotSettings.CommandRunner.ZoomPrevious();
         }
@@ -159,133 +159,132 @@ namespace OffsetDrafting
         {
             // A zero-length segment has no direction to offset or rotate by, so it is skipped.
             if (c1 == c2) return;
-            Point3d bb;
+            Point3d copyPoint;
             Line segment = new Line();
             Line offsetLine = new Line();
-            Point3dCollection ab = new Point3dCollection();
+            Point3dCollection polygon = new Point3dCollection();
             segment.StartPoint = c1;
             segment.EndPoint = c2;
             // The points go +dy start, +dy end, then -dy end, -dy start. This gives a non-crossing
             // quadrilateral of half-width dy around the segment.
             offsetLine = segment.GetOffsetCurves(dy)[0] as Line;
-            ab.Add(offsetLine.StartPoint);
-            ab.Add(offsetLine.EndPoint);
+            polygon.Add(offsetLine.StartPoint);
+            polygon.Add(offsetLine.EndPoint);
             offsetLine = segment.GetOffsetCurves(-dy)[0] as Line;
-            ab.Add(offsetLine.EndPoint);
-            ab.Add(offsetLine.StartPoint);
-            CornerTypes.CornerPair acf = PolylineTools.PolylineUtilities.GetBoundingBox(ab);
+            polygon.Add(offsetLine.EndPoint);
+            polygon.Add(offsetLine.StartPoint);
+            CornerTypes.CornerPair bounds = PolylineTools.PolylineUtilities.GetBoundingBox(polygon);
 
             // AutoCAD polygon selection only finds entities inside the current view, so the window
             // is fitted to the polygon before selecting.
-            PlotSettings.CommandRunner.ZoomWindow(acf.Min, acf.Max);
+            PlotSettings.CommandRunner.ZoomWindow(bounds.Min, bounds.Max);
             Selection2.EntitySelector selector = new Selection2.EntitySelector();
-            ObjectId[] ct3 = selector.SelectWindowPolygonObjectIds(ab, null);
+            ObjectId[] ids = selector.SelectWindowPolygonObjectIds(polygon, null);
             PlotSettings.CommandRunner.ZoomPrevious();
 
 
             // Copies are placed 3*dy below the insertion point, then rotated by the segment
             // bearing about c1.
-            bb = new Point3d(insp.X, insp.Y - (dy) * 3, insp.Z);
-            CadTools.DrawingDatabase.CopyEntitiesRotated(ct3, c1, bb, PolylineTools.PolylineUtilities.GetBearing(c1, c2), poly.ObjectId);
-            ab.Clear();
-            // bd is the segment length, e.g. (0,0) to (3,4) gives 5. It sets the straight strip's
-            // width.
-            double bd = Math.Sqrt(Math.Pow(c2.X - c1.X, 2) + Math.Pow(c2.Y - c1.Y, 2));
-            ab.Add(new Point3d(bb.X, bb.Y + dy, bb.Z));
-            ab.Add(new Point3d(bb.X + bd, bb.Y + dy, bb.Z));
-            ab.Add(new Point3d(bb.X + bd, bb.Y - dy, bb.Z));
-            ab.Add(new Point3d(bb.X, bb.Y - dy, bb.Z));
-            PlotSettings.CommandRunner.ZoomWindow(new Point3d(insp.X - 3, insp.Y - (dy) * 4 - 3, 0), new Point3d(insp.X + bd + 3, insp.Y + (dy) + 3, 0));
+            copyPoint = new Point3d(insp.X, insp.Y - (dy) * 3, insp.Z);
+            CadTools.DrawingDatabase.CopyEntitiesRotated(ids, c1, copyPoint, PolylineTools.PolylineUtilities.GetBearing(c1, c2), poly.ObjectId);
+            polygon.Clear();
+            // The segment length, e.g. (0,0) to (3,4) gives 5. It sets the straight strip's width.
+            double segmentLength = Math.Sqrt(Math.Pow(c2.X - c1.X, 2) + Math.Pow(c2.Y - c1.Y, 2));
+            polygon.Add(new Point3d(copyPoint.X, copyPoint.Y + dy, copyPoint.Z));
+            polygon.Add(new Point3d(copyPoint.X + segmentLength, copyPoint.Y + dy, copyPoint.Z));
+            polygon.Add(new Point3d(copyPoint.X + segmentLength, copyPoint.Y - dy, copyPoint.Z));
+            polygon.Add(new Point3d(copyPoint.X, copyPoint.Y - dy, copyPoint.Z));
+            PlotSettings.CommandRunner.ZoomWindow(new Point3d(insp.X - 3, insp.Y - (dy) * 4 - 3, 0), new Point3d(insp.X + segmentLength + 3, insp.Y + (dy) + 3, 0));
             // A crossing selection also catches copied entities that stick out past the strip
             // edges.
-            ct3 = selector.SelectCrossingPolygonObjectIds(ab, null);
-            CadTools.DrawingDatabase.MoveEntities(ct3, bb, insp);
+            ids = selector.SelectCrossingPolygonObjectIds(polygon, null);
+            CadTools.DrawingDatabase.MoveEntities(ids, copyPoint, insp);
             
-            TypedValue[] filterlist1 = new TypedValue[1] { new TypedValue(0, Protection.ProtectionGuard.DecodeBase64Text("bQB0AGUAeAB0ACwAdABlAHgAdAAsAGkAbgBzAGUAcgB0AA==")) };
+            TypedValue[] filterlist1 = new TypedValue[1] { new TypedValue((int)DxfCode.Start, Protection.ProtectionGuard.DecodeBase64Text("bQB0AGUAeAB0ACwAdABlAHgAdAAsAGkAbgBzAGUAcgB0AA==")) };
             SelectionFilter textFilter = new SelectionFilter(filterlist1);
-            PlotSettings.CommandRunner.ZoomWindow(new Point3d(insp.X - 5, insp.Y - dy * 4 - 5, 0), new Point3d(insp.X + bd + 5, insp.Y + dy + 5, 0));
+            PlotSettings.CommandRunner.ZoomWindow(new Point3d(insp.X - 5, insp.Y - dy * 4 - 5, 0), new Point3d(insp.X + segmentLength + 5, insp.Y + dy + 5, 0));
             // A second pass picks up only entities matching the type filter, over a wider view.
-            // ct3 is checked for null because nothing may match.
-            ct3 = selector.SelectWindowPolygonObjectIds(ab, textFilter);
-            if (ct3 != null) CadTools.DrawingDatabase.MoveEntities(ct3, bb, insp);
-            PlotSettings.CommandRunner.ZoomWindow(new Point3d(insp.X - 10, insp.Y - dy * 4 - 10, 0), new Point3d(insp.X + bd + 10, insp.Y + dy + 10, 0));
-            ct3 = selector.SelectWindowPolygonObjectIds(ab, null);
-            Polyline sds = new Polyline();
-            sds.AddVertexAt(0, new Point2d(bb.X, bb.Y + dy), 0, 0, 0);
-            sds.AddVertexAt(1, new Point2d(bb.X + bd, bb.Y + dy), 0, 0, 0);
-            sds.AddVertexAt(2, new Point2d(bb.X + bd, bb.Y - dy), 0, 0, 0);
-            sds.AddVertexAt(3, new Point2d(bb.X, bb.Y - dy), 0, 0, 0);
-            sds.Closed = true;
-            CadTools.DrawingDatabase.AddEntityToCurrentSpace(sds);
+            // ids is checked for null because nothing may match.
+            ids = selector.SelectWindowPolygonObjectIds(polygon, textFilter);
+            if (ids != null) CadTools.DrawingDatabase.MoveEntities(ids, copyPoint, insp);
+            PlotSettings.CommandRunner.ZoomWindow(new Point3d(insp.X - 10, insp.Y - dy * 4 - 10, 0), new Point3d(insp.X + segmentLength + 10, insp.Y + dy + 10, 0));
+            ids = selector.SelectWindowPolygonObjectIds(polygon, null);
+            Polyline frame = new Polyline();
+            frame.AddVertexAt(0, new Point2d(copyPoint.X, copyPoint.Y + dy), 0, 0, 0);
+            frame.AddVertexAt(1, new Point2d(copyPoint.X + segmentLength, copyPoint.Y + dy), 0, 0, 0);
+            frame.AddVertexAt(2, new Point2d(copyPoint.X + segmentLength, copyPoint.Y - dy), 0, 0, 0);
+            frame.AddVertexAt(3, new Point2d(copyPoint.X, copyPoint.Y - dy), 0, 0, 0);
+            frame.Closed = true;
+            CadTools.DrawingDatabase.AddEntityToCurrentSpace(frame);
             // The behaviour depends on name matching one of two fixed strings. Any other name
             // leaves just the frame.
-            if (name == Protection.ProtectionGuard.DecodeBase64Text("WABDAGwAaQBwAA==")) ClipSegment(ct3, bb, sds, insp);
-            if (name == Protection.ProtectionGuard.DecodeBase64Text("VAByAGkAbQA=")) { TrimOffsets(sds, 6); ct3 = selector.SelectWindowPolygonObjectIds(ab, null); CadTools.DrawingDatabase.MoveEntities(ct3, bb, insp); }
+            if (name == Protection.ProtectionGuard.DecodeBase64Text("WABDAGwAaQBwAA==")) ClipSegment(ids, copyPoint, frame, insp);
+            if (name == Protection.ProtectionGuard.DecodeBase64Text("VAByAGkAbQA=")) { TrimOffsets(frame, 6); ids = selector.SelectWindowPolygonObjectIds(polygon, null); CadTools.DrawingDatabase.MoveEntities(ids, copyPoint, insp); }
         }
-        private void ClipSegment(ObjectId[] ids, Point3d ac, Polyline bcd, Point3d ce)
+        private void ClipSegment(ObjectId[] ids, Point3d basePoint, Polyline frame, Point3d target)
         {
 
-            // The selected entities are gathered into a block at ac. That block is inserted there,
-            // clipped by the frame, and moved with the frame from ac to ce.
-            ObjectId blockId = CadTools.DrawingDatabase.CreateBlockFromEntities(ids, Protection.ProtectionGuard.DecodeBase64Text("KgBzAA=="), ac, true);
-            Autodesk.AutoCAD.DatabaseServices.BlockReference reference = CadTools.DrawingDatabase.InsertBlockReference(blockId, ac);
+            // The selected entities are gathered into a block at basePoint. That block is inserted
+            // there, clipped by the frame, and moved with the frame from basePoint to target.
+            ObjectId blockId = CadTools.DrawingDatabase.CreateBlockFromEntities(ids, Protection.ProtectionGuard.DecodeBase64Text("KgBzAA=="), basePoint, true);
+            Autodesk.AutoCAD.DatabaseServices.BlockReference reference = CadTools.DrawingDatabase.InsertBlockReference(blockId, basePoint);
             if (reference != null)
             {
                 PlotSettings.CommandRunner.RunCommand(false, new object[] { Protection.ProtectionGuard.DecodeBase64Text("WABDAEwASQBQAA=="),
-                    reference.ObjectId, "", Protection.ProtectionGuard.DecodeBase64Text("TgA="), Protection.ProtectionGuard.DecodeBase64Text("UwA="), bcd.ObjectId });
-                CadTools.DrawingDatabase.MoveEntity(reference.ObjectId, ac, ce);
+                    reference.ObjectId, "", Protection.ProtectionGuard.DecodeBase64Text("TgA="), Protection.ProtectionGuard.DecodeBase64Text("UwA="), frame.ObjectId });
+                CadTools.DrawingDatabase.MoveEntity(reference.ObjectId, basePoint, target);
             }
-            CadTools.DrawingDatabase.MoveEntity(bcd.ObjectId, ac, ce);
+            CadTools.DrawingDatabase.MoveEntity(frame.ObjectId, basePoint, target);
         }
-        private int FindSegmentIndex(Polyline pd1, Point3d pd3)
+        private int FindSegmentIndex(Polyline poly, Point3d point)
         {
             // Returns the index of the first segment whose end lies at or beyond the point's
             // distance, and -1 if none does. With vertices at distances 0, 10 and 25, a point at
             // 10 gives 0 and a point at 12 gives 1.
-            double dpt = pd1.GetDistAtPoint(pd3);
-            double midpt = 0;
-            for (int i = 1; i < pd1.NumberOfVertices; i++)
+            double distance = poly.GetDistAtPoint(point);
+            double vertexDistance = 0;
+            for (int i = 1; i < poly.NumberOfVertices; i++)
             {
-                midpt = pd1.GetDistAtPoint(pd1.GetPoint3dAt(i));
-                if (dpt <= midpt) return i - 1;
+                vertexDistance = poly.GetDistAtPoint(poly.GetPoint3dAt(i));
+                if (distance <= vertexDistance) return i - 1;
             }
             return -1;
         }
-        public Polyline TrimPolylineBetween(Polyline ghij, Point3d A4, Point3d B5)
+        public Polyline TrimPolylineBetween(Polyline path, Point3d start, Point3d end)
         {
             Polyline result = new Polyline();
-            int i = FindSegmentIndex(ghij, A4), j = FindSegmentIndex(ghij, B5);
+            int i = FindSegmentIndex(path, start), j = FindSegmentIndex(path, end);
             if (i == -1 || j == -1 || i > j) return null;
-            // The point halfway by distance between A4 and B5 splits the vertices into two groups.
-            // Each group is averaged into one point of the fitted line.
-            double pt  = (ghij.GetDistAtPoint(A4) + ghij.GetDistAtPoint(B5)) / 2 ;
-            Point3d po = ghij.GetPointAtDist(pt);
-            int k = FindSegmentIndex(ghij, po);
+            // The point halfway by distance between start and end splits the vertices into two
+            // groups. Each group is averaged into one point of the fitted line.
+            double middle  = (path.GetDistAtPoint(start) + path.GetDistAtPoint(end)) / 2 ;
+            Point3d middlePoint = path.GetPointAtDist(middle);
+            int k = FindSegmentIndex(path, middlePoint);
             if (k == -1) return null;
-            double tatolX = A4.X;
-            double tatolY = A4.Y;
+            double startSumX = start.X;
+            double startSumY = start.Y;
             for (int ii = i + 1; ii <= k; ii++)
             {
-                tatolX += ghij.GetPoint3dAt(ii).X;
-                tatolY += ghij.GetPoint3dAt(ii).Y;
+                startSumX += path.GetPoint3dAt(ii).X;
+                startSumY += path.GetPoint3dAt(ii).Y;
             }
-            // The divisor counts A4 plus vertices i+1 through k.
-            Point3d p1 = new Point3d(tatolX / (k - i + 1), tatolY / (k - i + 1), 0);
-            double tatolX1 = B5.X;
-            double tatolY1 = B5.Y;
+            // The divisor counts start plus vertices i+1 through k.
+            Point3d p1 = new Point3d(startSumX / (k - i + 1), startSumY / (k - i + 1), 0);
+            double endSumX = end.X;
+            double endSumY = end.Y;
             for (int ij = k + 1; ij <= j; ij++)
             {
-                tatolX1 += ghij.GetPoint3dAt(ij).X;
-                tatolY1 += ghij.GetPoint3dAt(ij).Y;
+                endSumX += path.GetPoint3dAt(ij).X;
+                endSumY += path.GetPoint3dAt(ij).Y;
             }
-            Point3d p2 = new Point3d(tatolX1 / (j - k + 1), tatolY1 / (j - k + 1), 0);
-            Xline ss = new Xline();
-            ss.BasePoint = p1;
-            ss.SecondPoint = p2;
+            Point3d p2 = new Point3d(endSumX / (j - k + 1), endSumY / (j - k + 1), 0);
+            Xline line = new Xline();
+            line.BasePoint = p1;
+            line.SecondPoint = p2;
             // Both ends are projected onto the infinite line through the two averages, so the
             // result keeps the averaged direction.
-            p1 = ss.GetClosestPointTo(A4, false);
-            p2 = ss.GetClosestPointTo(B5, false);
+            p1 = line.GetClosestPointTo(start, false);
+            p2 = line.GetClosestPointTo(end, false);
             result.AddVertexAt(0, new Point2d(p1.X, p1.Y), 0, 0, 0);
             result.AddVertexAt(1, new Point2d(p2.X, p2.Y), 0, 0, 0);
             return result;
