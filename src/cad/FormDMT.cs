@@ -437,28 +437,28 @@ namespace cad
                 // file name.
                 int n = textBoxSavePath.Text.LastIndexOfAny( ProtectionGuard.DecodeBase64Text( "XAA=" ).ToCharArray() );
                 geneDMT.LabelPrefix = textBoxSavePath.Text.Substring( 0, n + 1 );
-                string n1 = textBoxSavePath.Text.Substring( n + 1 );
+                string fileName = textBoxSavePath.Text.Substring( n + 1 );
                 // The last four characters are dropped as the extension, e.g. "road.dwg" gives
                 // "road". A shorter name, as when the save dialog was cancelled, gives "".
-                geneDMT.Suffix = n1.Substring( 0, System.Math.Max( 0, n1.Length - 4 ) );
+                geneDMT.Suffix = fileName.Substring( 0, System.Math.Max( 0, fileName.Length - 4 ) );
             }
             if( radioButtonDrawLast.Checked )
                 geneDMT.UseCurveStyle = true;
             if( radioButtonDrawMid.Checked )
                 geneDMT.UseCurveStyle = false;
-            string n3 = "";
+            string rangeText = "";
             ///设置桩广断面图的绘制形式
             if( radioButtonDrawAll.Checked )
-                n3 = ProtectionGuard.DecodeBase64Text( "QQBsAGwA" );
+                rangeText = ProtectionGuard.DecodeBase64Text( "QQBsAGwA" );
             // The range is passed as "start-end" text, e.g. "0-500" from the two boxes.
             if( radioButtonDrawRange.Checked )
-                n3 = textBoxStartLiChen.Text + ProtectionGuard.DecodeBase64Text( "LQA=" ) + textBoxEndLiChen.Text;//区间里程
+                rangeText = textBoxStartLiChen.Text + ProtectionGuard.DecodeBase64Text( "LQA=" ) + textBoxEndLiChen.Text;//区间里程
             if( radioButtonDrawSingle.Checked )
-                n3 = textBoxMidLiChang.Text;
-            string n4 = "";
-            if( radioButtonMoreWang.Checked ) n4 = ProtectionGuard.DecodeBase64Text( "TgBvAHQA" );
-            if( radioButtonSubWang.Checked ) n4 = ProtectionGuard.DecodeBase64Text( "RgBHAFcA" );
-            geneDMT.DrawProfile( line_route, dmtType, insertpoint, n3, n4 );
+                rangeText = textBoxMidLiChang.Text;
+            string gridMode = "";
+            if( radioButtonMoreWang.Checked ) gridMode = ProtectionGuard.DecodeBase64Text( "TgBvAHQA" );
+            if( radioButtonSubWang.Checked ) gridMode = ProtectionGuard.DecodeBase64Text( "RgBHAFcA" );
+            geneDMT.DrawProfile( line_route, dmtType, insertpoint, rangeText, gridMode );
             this.Close();
         }
 
@@ -470,13 +470,13 @@ namespace cad
         private void button2_Click( object sender, System.EventArgs e )
         {
             this.Hide();
-            double tmp = Tools.GetXX.GetDouble( new object[] { ProtectionGuard.DecodeBase64Text( "CZDpYhr/MQA9AP5WYpfQY9ZTcGVuYxv/MgA9AFNiAF+wcwlncGVuYyAAPAAxAD4A" ), 1 } );
-            if( tmp == Tools.GetXX.Dcancer )
+            double source = Tools.GetXX.GetDouble( new object[] { ProtectionGuard.DecodeBase64Text( "CZDpYhr/MQA9AP5WYpfQY9ZTcGVuYxv/MgA9AFNiAF+wcwlncGVuYyAAPAAxAD4A" ), 1 } );
+            if( source == Tools.GetXX.Dcancer )
             {
                 this.Close();
                 return;
             }
-            if( tmp == 1 )
+            if( source == 1 )
             {
                 if( line_route == null )
                 {
@@ -497,11 +497,11 @@ namespace cad
             // The profile is always built from the route first. For option 2 it is then replaced
             // by the file points.
             geneDMT.Profile = geneDMT.BuildProfile( line_route, 1 );
-            if( tmp == 2 )
+            if( source == 2 )
             {
-                TableExport.FileDialogHelper opfldlghj = new TableExport.FileDialogHelper();
-                string tnamel = opfldlghj.PromptForFilePath( ProtectionGuard.DecodeBase64Text( "TwBwAGUAbgA=" ), ProtectionGuard.DecodeBase64Text( "dAB4AHQAOwBkAGEAdAA7ACoA" ) );
-                if( tnamel == "" )
+                TableExport.FileDialogHelper dialog = new TableExport.FileDialogHelper();
+                string fileName = dialog.PromptForFilePath( ProtectionGuard.DecodeBase64Text( "TwBwAGUAbgA=" ), ProtectionGuard.DecodeBase64Text( "dAB4AHQAOwBkAGEAdAA7ACoA" ) );
+                if( fileName == "" )
                 {
                     this.Close();
                     return;
@@ -509,23 +509,23 @@ namespace cad
                 // The file is read twice: once to count lines for the array size, and then again
                 // to parse them. Every line must hold "x,y", e.g. "12.5,3.0"; fields after the
                 // second are ignored. A blank line makes double.Parse throw.
-                System.IO.StreamReader theReader = new System.IO.StreamReader( tnamel );
+                System.IO.StreamReader theReader = new System.IO.StreamReader( fileName );
                 int size = 0;
                 while( theReader.ReadLine() != null ) size++;
                 theReader.Close();
                 // The reader is closed even when a line does not parse.
-                using( System.IO.StreamReader theReader1 = new System.IO.StreamReader( tnamel ) )
+                using( System.IO.StreamReader theReader1 = new System.IO.StreamReader( fileName ) )
                 {
-                    DoubleTypes.Point2d2[] puntoPred = new DoubleTypes.Point2d2[size];
+                    DoubleTypes.Point2d2[] points = new DoubleTypes.Point2d2[size];
                     for( int i = 0; i < size; i++ )
                     {
                         string line = theReader1.ReadLine();
                         string[] fields = line.Split( ',' );
-                        puntoPred[i].X = double.Parse( fields[0] );
-                        puntoPred[i].Y = double.Parse( fields[1] );
+                        points[i].X = double.Parse( fields[0] );
+                        points[i].Y = double.Parse( fields[1] );
 
                     }
-                    geneDMT.Profile = puntoPred;
+                    geneDMT.Profile = points;
                 }
             }
             this.Show();
@@ -539,8 +539,8 @@ namespace cad
         {
             if( radioButtonSaveToNew.Checked )
             {
-                TableExport.FileDialogHelper Apol = new TableExport.FileDialogHelper();
-                textBoxSavePath.Text = Apol.PromptForFilePath( ProtectionGuard.DecodeBase64Text( "UwBhAHYAZQA=" ), ProtectionGuard.DecodeBase64Text( "ZAB3AGcA" ) );
+                TableExport.FileDialogHelper dialog = new TableExport.FileDialogHelper();
+                textBoxSavePath.Text = dialog.PromptForFilePath( ProtectionGuard.DecodeBase64Text( "UwBhAHYAZQA=" ), ProtectionGuard.DecodeBase64Text( "ZAB3AGcA" ) );
             }
         }
 
