@@ -362,9 +362,9 @@ namespace PolylineDrawing
                             double side = utilities.CrossProductZ(firstPoint, polyline.GetPoint3dAt(vertexCount - 2), polyline.GetPoint3dAt(vertexCount - 1));
                             double turn = 0;
                             if (side > 0)
-                                turn = 4.71238898038469;
+                                turn = 3 * System.Math.PI / 2;
                             if (side < 0)
-                                turn = 1.5707963267948966;
+                                turn = System.Math.PI / 2;
                             double segmentLength = polyline.GetPoint3dAt(vertexCount - 2).DistanceTo(polyline.GetPoint3dAt(vertexCount - 1));
                             double fromPrevious = polyline.GetPoint3dAt(vertexCount - 2).DistanceTo(firstPoint);
                             double fromLast = polyline.GetPoint3dAt(vertexCount - 1).DistanceTo(firstPoint);
@@ -399,9 +399,9 @@ namespace PolylineDrawing
                         double side = utilities.CrossProductZ(startPoint, polyline.GetPoint3dAt(vertexCount - 2), polyline.GetPoint3dAt(vertexCount - 1));
                         double turn = 0;
                         if (side > 0)
-                            turn = 4.71238898038469;
+                            turn = 3 * System.Math.PI / 2;
                         if (side < 0)
-                            turn = 1.5707963267948966;
+                            turn = System.Math.PI / 2;
                         double segmentLength = polyline.GetPoint3dAt(vertexCount - 2).DistanceTo(polyline.GetPoint3dAt(vertexCount - 1));
                         // Two vertices at one place give no segment to set off from, so G is
                         // not taken.
@@ -546,7 +546,6 @@ namespace PolylineDrawing
         private Point3d IntersectCircles(Point3d first, Point3d second, double distance, double firstRadius, double secondRadius)
         {
             double firstOffset = (firstRadius * firstRadius + distance * distance - secondRadius * secondRadius) / (2 * distance);
-            double secondOffset = (secondRadius * secondRadius + distance * distance - firstRadius * firstRadius) / (2 * distance);
             // Distance from the centre line to the intersection point, whose foot lies firstOffset
             // from first toward second.
             double height = System.Math.Sqrt(firstRadius * firstRadius - firstOffset * firstOffset);

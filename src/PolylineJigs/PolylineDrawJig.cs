@@ -20,7 +20,7 @@ namespace PolylineJigs
         const double ALPHA = 0.5;
         Point3d mPt;
         Plane mPlane;
-        bool b = false;
+        bool isArc = false;
 
         public PolylineDrawJig(Matrix3d ucs)
             : base(new Polyline())
@@ -28,11 +28,11 @@ namespace PolylineJigs
 
             // The plane passes through the world origin, and only its normal follows the UCS.
             // Convert2d in Update projects onto this plane.
-            Point3d orgin = new Point3d(0, 0, 0);
+            Point3d origin = new Point3d(0, 0, 0);
             Vector3d normal = new Vector3d(0, 0, 1);
 
             normal = normal.TransformBy(ucs);
-            mPlane = new Plane(orgin, normal);
+            mPlane = new Plane(origin, normal);
 
             Polyline acPoly = Entity as Polyline;
             acPoly.SetDatabaseDefaults();
@@ -137,7 +137,7 @@ namespace PolylineJigs
 
             // The bulge is set on the moving vertex, so after AddVertex the segment that starts
             // from it keeps this arc or line state.
-            if (b)
+            if (isArc)
             {
                 acPoly.SetBulgeAt(acPoly.NumberOfVertices - 1, ALPHA);
             }
@@ -156,42 +156,42 @@ namespace PolylineJigs
 
         public void AddVertex()
         {
-            Polyline setLastPt = Entity as Polyline;
+            Polyline acPoly = Entity as Polyline;
             // Appends a placeholder at (0,0) with zero bulge and width. The next Update moves it
             // to mPt.
-            setLastPt.AddVertexAt(setLastPt.NumberOfVertices, new Point2d(0, 0), 0, 0, 0);
+            acPoly.AddVertexAt(acPoly.NumberOfVertices, new Point2d(0, 0), 0, 0, 0);
         }
 
         internal void UndoLastVertex()//撤销
         {
-            Polyline lastVertex = Entity as Polyline;
-            if (lastVertex.NumberOfVertices > 0)
+            Polyline acPoly = Entity as Polyline;
+            if (acPoly.NumberOfVertices > 0)
             {
-                lastVertex.RemoveVertexAt(lastVertex.NumberOfVertices - 1);
+                acPoly.RemoveVertexAt(acPoly.NumberOfVertices - 1);
             }
             // Restores the arc or line state from the segment that now leads into the moving
             // vertex.
-            if (lastVertex.NumberOfVertices >= 2)
+            if (acPoly.NumberOfVertices >= 2)
             {
-                double currentBulge = lastVertex.GetBulgeAt(lastVertex.NumberOfVertices - 2);
-                b = (currentBulge == 0 ? false : true);
+                double currentBulge = acPoly.GetBulgeAt(acPoly.NumberOfVertices - 2);
+                isArc = (currentBulge == 0 ? false : true);
             }
         }
 
         /// <summary>
-        /// Despite its name, mIsClose selects arc (ALPHA) or straight (0) for the segment ending at
-        /// the moving vertex and for the segments drawn after it.
+        /// Sets arc (ALPHA) or straight (0) for the segment ending at the moving vertex and for
+        /// the segments drawn after it.
         /// </summary>
-        private void SetPolyStatus(bool mIsClose)
+        private void SetPolyStatus(bool arc)
         {
-            b = mIsClose;
+            isArc = arc;
             double dBulge = 0;
-            if (mIsClose)
+            if (arc)
                 dBulge = ALPHA;
 
-            Polyline track = Entity as Polyline;
-            if (track.NumberOfVertices >= 2)
-                track.SetBulgeAt(track.NumberOfVertices - 2, dBulge);
+            Polyline acPoly = Entity as Polyline;
+            if (acPoly.NumberOfVertices >= 2)
+                acPoly.SetBulgeAt(acPoly.NumberOfVertices - 2, dBulge);
         }
 
         void DrawByAngleAndDistance()//按角度和距离指定下一点
@@ -217,11 +217,11 @@ namespace PolylineJigs
                 }
                 if (pdrEnd.Status == PromptStatus.OK)
                 {
-                    Polyline TrueStraightTrack = Entity as Polyline;
+                    Polyline acPoly = Entity as Polyline;
 
                     #region Secondary X,Y determination for relative polar point
-                    Point3d lastseg = TrueStraightTrack.GetPoint3dAt(TrueStraightTrack.NumberOfVertices - 1);//倒数第一个点
-                    Point3d secondseg = TrueStraightTrack.GetPoint3dAt(TrueStraightTrack.NumberOfVertices - 2);//倒数第二个点，前一点
+                    Point3d lastseg = acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 1);//倒数第一个点
+                    Point3d secondseg = acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 2);//倒数第二个点，前一点
                     // The vector points from the last vertex back to the previous one. The entered
                     // angle is measured from that back-direction.
                     double secondaryX = secondseg.X - lastseg.X;
@@ -252,31 +252,30 @@ namespace PolylineJigs
             }
             if (ppr.Status == PromptStatus.OK)
             {
-                Polyline by = Entity as Polyline;
+                Polyline acPoly = Entity as Polyline;
 
                 // The sign tells which side of the last segment the picked point lies on. A point
                 // on the line leaves dTurn at 0.
-                double dSide = CrossProduct(ppr.Value, by.GetPoint3dAt(by.NumberOfVertices - 2), by.GetPoint3dAt(by.NumberOfVertices - 1));
+                double dSide = CrossProduct(ppr.Value, acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 2), acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 1));
                 double dTurn = 0;
                 if (dSide > 0)
                 {
-                    // 4.71238898038469 is 3π/2, a turn of 270°.
-                    dTurn = 4.71238898038469;
+                    dTurn = 3 * Math.PI / 2;
                 }
                 if (dSide < 0)
                 {
                     dTurn = Math.PI / 2;
                 }
 
-                double dBaseLen = by.GetPoint3dAt(by.NumberOfVertices - 2).DistanceTo(by.GetPoint3dAt(by.NumberOfVertices - 1));
+                double dBaseLen = acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 2).DistanceTo(acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 1));
                 // Two vertices at one place give no line to set off from.
                 if (dBaseLen == 0)
                 {
                     ed.WriteMessage(ProtectionGuard.DecodeBase64Text("CgCUlgBOuXAAkPpRIQA="));
                     return;
                 }
-                double dToPrev = by.GetPoint3dAt(by.NumberOfVertices - 2).DistanceTo(ppr.Value);
-                double dToLast = by.GetPoint3dAt(by.NumberOfVertices - 1).DistanceTo(ppr.Value);
+                double dToPrev = acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 2).DistanceTo(ppr.Value);
+                double dToLast = acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 1).DistanceTo(ppr.Value);
                 // By the law of cosines, dProjection is the distance along the base line from
                 // vertex N-2 to the foot of the picked point. dOffset is then the picked point's
                 // perpendicular distance from that line. For example, with base 4, dToPrev 5 and
@@ -285,9 +284,9 @@ namespace PolylineJigs
                 double dProjection = (dToPrev * dToPrev + dBaseLen * dBaseLen - dToLast * dToLast) / (2 * dBaseLen);
                 double dOffset = Math.Sqrt(Math.Max(0, dToPrev * dToPrev - dProjection * dProjection));
 
-                int NCPts = by.NumberOfVertices;
-                Point3d lastseg = by.GetPoint3dAt(NCPts - 1);
-                Point3d secondseg = by.GetPoint3dAt(NCPts - 2);
+                int NCPts = acPoly.NumberOfVertices;
+                Point3d lastseg = acPoly.GetPoint3dAt(NCPts - 1);
+                Point3d secondseg = acPoly.GetPoint3dAt(NCPts - 2);
                 double secondaryX = secondseg.X - lastseg.X;
                 double secondaryY = secondseg.Y - lastseg.Y;
                 // Turns the back-direction by 90° toward the picked point's side. The new vertex
@@ -311,31 +310,31 @@ namespace PolylineJigs
         /// </summary>
         void CloseSquare()//直角闭合
         {
-            Polyline by = Entity as Polyline;
-            Point3d startPt = by.GetPoint3dAt(0);
+            Polyline acPoly = Entity as Polyline;
+            Point3d startPt = acPoly.GetPoint3dAt(0);
 
-            double dSide = CrossProduct(startPt, by.GetPoint3dAt(by.NumberOfVertices - 2), by.GetPoint3dAt(by.NumberOfVertices - 1));
+            double dSide = CrossProduct(startPt, acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 2), acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 1));
             double dTurn = 0;
             if (dSide > 0)
             {
-                dTurn = 4.71238898038469;
+                dTurn = 3 * Math.PI / 2;
             }
             if (dSide < 0)
             {
                 dTurn = Math.PI / 2;
             }
 
-            double dBaseLen = by.GetPoint3dAt(by.NumberOfVertices - 2).DistanceTo(by.GetPoint3dAt(by.NumberOfVertices - 1));
+            double dBaseLen = acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 2).DistanceTo(acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 1));
             // Two vertices at one place give no line to set off from, so the shape stays open.
             if (dBaseLen == 0) return;
-            double dToPrev = by.GetPoint3dAt(by.NumberOfVertices - 2).DistanceTo(startPt);
-            double dToLast = by.GetPoint3dAt(by.NumberOfVertices - 1).DistanceTo(startPt);
+            double dToPrev = acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 2).DistanceTo(startPt);
+            double dToLast = acPoly.GetPoint3dAt(acPoly.NumberOfVertices - 1).DistanceTo(startPt);
             double dProjection = (dToPrev * dToPrev + dBaseLen * dBaseLen - dToLast * dToLast) / (2 * dBaseLen);
             double dOffset = Math.Sqrt(Math.Max(0, dToPrev * dToPrev - dProjection * dProjection));
 
-            int NCPts = by.NumberOfVertices;
-            Point3d lastseg = by.GetPoint3dAt(NCPts - 1);
-            Point3d secondseg = by.GetPoint3dAt(NCPts - 2);
+            int NCPts = acPoly.NumberOfVertices;
+            Point3d lastseg = acPoly.GetPoint3dAt(NCPts - 1);
+            Point3d secondseg = acPoly.GetPoint3dAt(NCPts - 2);
             double secondaryX = secondseg.X - lastseg.X;
             double secondaryY = secondseg.Y - lastseg.Y;
             double dAngle = Azimuth(secondaryY, secondaryX) + dTurn;
@@ -343,7 +342,7 @@ namespace PolylineJigs
             secondaryY = lastseg.Y + dOffset * Math.Cos(dAngle);
             mPt = new Point3d(secondaryX, secondaryY, 0);
             Update();
-            by.Closed = true;
+            acPoly.Closed = true;
         }
 
         /// <summary>
@@ -372,7 +371,7 @@ namespace PolylineJigs
                 }
                 if (dX < 0)
                 {
-                    dAngle = 4.71238898038469;
+                    dAngle = 3 * Math.PI / 2;
                 }
             }
             if (dY < 0)
