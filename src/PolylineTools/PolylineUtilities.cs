@@ -93,24 +93,24 @@ namespace PolylineTools
         //
         internal static double GetBearing(Point3d BasePoint, Point3d RelativePoint)
         {
-            double double_0 = 0.0;
+            double angle = 0.0;
 
             if (RelativePoint.X != BasePoint.X)
             {
                 // The slope is negated, so the angle grows clockwise from +X. Example: base (0,0),
                 // relative (1,1) gives atan(-1) = -π/4.
-                double_0 = -((RelativePoint.Y - BasePoint.Y) / (RelativePoint.X - BasePoint.X));
-                double_0 = Math.Atan(double_0);
+                angle = -((RelativePoint.Y - BasePoint.Y) / (RelativePoint.X - BasePoint.X));
+                angle = Math.Atan(angle);
             }
 
             // A vertical pair gives -π/2 when the point lies above and π/2 when it lies below.
-            if (RelativePoint.X == BasePoint.X) double_0 = -Math.PI / 2.0;
-            if ((RelativePoint.X == BasePoint.X) && (RelativePoint.Y < BasePoint.Y)) double_0 = -double_0;
+            if (RelativePoint.X == BasePoint.X) angle = -Math.PI / 2.0;
+            if ((RelativePoint.X == BasePoint.X) && (RelativePoint.Y < BasePoint.Y)) angle = -angle;
 
             // Points to the left get π added to reach the other half plane. Example: (-1,1) gives
             // atan(1)+π = 5π/4.
-            if ((RelativePoint.X - BasePoint.X) < 0) return double_0 + Math.PI;
-            else return double_0;
+            if ((RelativePoint.X - BasePoint.X) < 0) return angle + Math.PI;
+            else return angle;
         }
 
         //求文本或图元边界
@@ -180,7 +180,7 @@ namespace PolylineTools
             // the name rather than adding to it.
             arrayTpVal[0] = new TypedValue((int)DxfCode.Text, strName); //扩展数据
             rb = new ResultBuffer(arrayTpVal);
-            CadTools.DrawingDatabase.SetExtensionRecord(e.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), rb);//调用SetXdataOnEntity实体附加扩展数据
+            CadTools.DrawingDatabase.SetExtensionRecord(e.ObjectId, ProtectionGuard.DecodeBase64Text("RQBuAHQAaQB0AHkATgBhAG0AZQA="), rb);//调用SetExtensionRecord实体附加扩展数据
 
         }
 

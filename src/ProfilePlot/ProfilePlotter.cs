@@ -93,9 +93,9 @@ namespace ProfilePlot
                 valueFactor = valueScale = value;
 
                 if (IsConvertedTo1000mmScalebValueSystem)
-                    valueFactor = 1000.0 / (double)valueFactor;
+                    valueFactor = 1000.0 / valueFactor;
                 else
-                    valueFactor = LayerMapper.ScaleFactor / (double)valueFactor;
+                    valueFactor = LayerMapper.ScaleFactor / valueFactor;
             }
         }
 
@@ -110,9 +110,9 @@ namespace ProfilePlot
                 distanceFactor = distanceScale = value;
 
                 if (IsConvertedTo1000mmScalebValueSystem)
-                    distanceFactor = 1000.0 / (double)distanceFactor;
+                    distanceFactor = 1000.0 / distanceFactor;
                 else
-                    distanceFactor = LayerMapper.ScaleFactor / (double)distanceFactor;
+                    distanceFactor = LayerMapper.ScaleFactor / distanceFactor;
             }
         }
 
@@ -317,7 +317,7 @@ namespace ProfilePlot
 
             this.insertPoint = basePoint;
 
-            string directory = new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location.ToString()).DirectoryName;
+            string directory = new FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).DirectoryName;
             directory = directory + ProtectionGuard.DecodeBase64Text("XABkAG0AdABcAA==") + templateName + ProtectionGuard.DecodeBase64Text("LgB0AHgAdAA=");
             // Template layout: the first line is ignored and the second holds the row count. Each
             // row after that is name,x[,y]. Rows that only carry a setting also land in

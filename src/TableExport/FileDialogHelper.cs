@@ -20,7 +20,7 @@ namespace TableExport{
 			// The file is closed however the table building ends.
 			using(StreamReader sr=new StreamReader(lastOpenFile))
 			{
-				string rds=sr.ReadLine().ToString().Trim();
+				string rds=sr.ReadLine().Trim();
 				// The first line fixes the column count for the whole table.
 				string[] rd=rds.Split(js);
 				Table table=new Table();
@@ -48,7 +48,7 @@ namespace TableExport{
 					try{
 						// Past the end of the file this throws and is swallowed, so the remaining
 						// rows repeat the last line read.
-						rds=sr.ReadLine().ToString().Trim();
+						rds=sr.ReadLine().Trim();
 						rd=rds.Split(js);
 					}
 					catch{}

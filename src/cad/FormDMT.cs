@@ -552,7 +552,7 @@ namespace cad
         private void FormDMT_Load( object sender, System.EventArgs e )
         {
             checkedListBoxType.Items.Clear();
-            string typeFile = new System.IO.FileInfo( System.Reflection.Assembly.GetExecutingAssembly().Location.ToString() ).DirectoryName;
+            string typeFile = new System.IO.FileInfo( System.Reflection.Assembly.GetExecutingAssembly().Location ).DirectoryName;
             typeFile += ProtectionGuard.DecodeBase64Text( "XABkAG0AdABcAGQAbQB0AC4AaQBuAGkA" );
             System.IO.StreamReader ReadStream = new System.IO.StreamReader( typeFile );
             int textLineCount = 0;
