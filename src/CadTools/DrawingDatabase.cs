@@ -59,10 +59,10 @@ namespace CadTools
         }
 
         // 添加多段线
-        internal static Polyline CreatePolyline(Point3dCollection latlon, string layer, double width)
+        internal static Polyline CreatePolyline(Point3dCollection points, string layer, double width)
         {
             // An empty point set adds nothing and returns null.
-            if (latlon.Count == 0)
+            if (points.Count == 0)
                 return null;
 
             Polyline po = new Polyline();
@@ -82,7 +82,7 @@ namespace CadTools
                 po = ts.GetObject(po.ObjectId, OpenMode.ForWrite) as Polyline;
 
                 int k = 0;
-                foreach (Point3d p in latlon)
+                foreach (Point3d p in points)
                 {
                     // Z is dropped. A bulge of 0 gives straight segments, and the per-vertex
                     // widths stay 0 until ConstantWidth overrides them.
@@ -322,7 +322,7 @@ namespace CadTools
         }
 
         // 存储块定义
-        internal static ObjectId CreateBlockFromEntities(ObjectId[] members, string blkName, Point3d o, bool deleteMemebers)
+        internal static ObjectId CreateBlockFromEntities(ObjectId[] members, string blkName, Point3d o, bool deleteMembers)
         {
             // 获取当前数据库
             Database db = HostApplicationServices.WorkingDatabase;
@@ -361,7 +361,7 @@ namespace CadTools
                         newEnt = (Entity)ent.Clone();
                         newBlkRcd.AppendEntity(newEnt);
 
-                        if (deleteMemebers)
+                        if (deleteMembers)
                             EraseEntity(i);
                     }
 

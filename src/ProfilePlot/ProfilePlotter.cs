@@ -209,10 +209,10 @@ namespace ProfilePlot
             };
 
             SelectionFilter selectFilter = new SelectionFilter(filterlist);
-            EntitySelector getObjectUtil = new EntitySelector();
+            EntitySelector selector = new EntitySelector();
             ObjectId[] blockIds;
 
-            blockIds = getObjectUtil.SelectCrossingPolygonObjectIds(ptCollect, selectFilter);
+            blockIds = selector.SelectCrossingPolygonObjectIds(ptCollect, selectFilter);
 
             // A null selection aborts the whole build, so profile is left unchanged.
             if (blockIds == null)
@@ -322,11 +322,11 @@ namespace ProfilePlot
             // Template layout: the first line is ignored and the second holds the row count. Each
             // row after that is name,x[,y]. Rows that only carry a setting also land in
             // labelNames. DrawLabels skips them because their names are not in the kind table.
-            StreamReader tr = new StreamReader(directory);
+            StreamReader reader = new StreamReader(directory);
 
-            tr.ReadLine();
+            reader.ReadLine();
 
-            int count = int.Parse(tr.ReadLine());
+            int count = int.Parse(reader.ReadLine());
             labelNames = new string[count];
             labelPositions = new double[count, 2];
             int i = 0;
@@ -334,7 +334,7 @@ namespace ProfilePlot
             string[] strArr;
             for (; i < count; i++)
             {
-                string str = tr.ReadLine();
+                string str = reader.ReadLine();
                 strArr = str.Split(',');
 
                 labelNames[i] = strArr[0];
@@ -382,7 +382,7 @@ namespace ProfilePlot
                     vertexPrefix = Tools.GetXX.GetString(ProtectionGuard.DecodeBase64Text("CgCTj2VRaWj3U01SAH86AA=="));
             }
 
-            tr.Close();
+            reader.Close();
 
             strArr = rangeText.Split('-');
             double lastPage = 0.0;

@@ -61,13 +61,13 @@ namespace TableExport{
 		// 保存文件
 		public void ExportEntitiesToDrawing(Point3dCollection p3dc, string filename, SelectionFilter sf){
 			if(!Tools.LicenseCheck.canuse) return;
-			CornerTypes.CornerPair tmp01=new CornerTypes.CornerPair();
-			tmp01=PolylineTools.PolylineUtilities.GetBoundingBox(p3dc);
+			CornerTypes.CornerPair bounds=new CornerTypes.CornerPair();
+			bounds=PolylineTools.PolylineUtilities.GetBoundingBox(p3dc);
 			// Zooms to the polygon's bounding box before the window selection.
-			PlotSettings.CommandRunner.ZoomWindow(tmp01.Min, tmp01.Max);
+			PlotSettings.CommandRunner.ZoomWindow(bounds.Min, bounds.Max);
 		//将图形块中的所有对象（已选中）保存到一个新的dwg文件中
-			Selection2.EntitySelector wds=new Selection2.EntitySelector();
-			ObjectId[] objIds=wds.SelectWindowPolygonObjectIds(p3dc,sf);
+			Selection2.EntitySelector selector=new Selection2.EntitySelector();
+			ObjectId[] objIds=selector.SelectWindowPolygonObjectIds(p3dc,sf);
 			// Null means no objects were selected, and no file is written.
 			if(objIds==null) return;
 			Database Db = HostApplicationServices.WorkingDatabase;
@@ -76,7 +76,7 @@ namespace TableExport{
 			Database wblockdb=new Database();
 			try{
 				// The bounding box minimum becomes the base point of the new drawing.
-				Db.Wblock(wblockdb,btrs,tmp01.Min,DuplicateRecordCloning.Replace);
+				Db.Wblock(wblockdb,btrs,bounds.Min,DuplicateRecordCloning.Replace);
 				
 				wblockdb.SaveAs(filename, DwgVersion.AC1021);
 				wblockdb.CloseInput(true);
@@ -88,18 +88,18 @@ namespace TableExport{
 			Tools.GetXX.WriteMessage(Protection.ProtectionGuard.DecodeBase64Text("8l0QYp9S3U9YWzBSIAA=")+filename);
 		}
 		
-		public string PromptForFilePath(string s, string lastOpenFile){
-			// Any other value of s returns an empty string, as does cancelling either dialog.
-			if(s==Protection.ProtectionGuard.DecodeBase64Text("UwBhAHYAZQA="))
+		public string PromptForFilePath(string mode, string extension){
+			// Any other value of mode returns an empty string, as does cancelling either dialog.
+			if(mode==Protection.ProtectionGuard.DecodeBase64Text("UwBhAHYAZQA="))
 			{
-				Autodesk.AutoCAD.Windows.SaveFileDialog dialog=new Autodesk.AutoCAD.Windows.SaveFileDialog(Protection.ProtectionGuard.DecodeBase64Text("3U9YW4dl9k4wUi4ALgAuAA=="),Protection.ProtectionGuard.DecodeBase64Text("bQB5AGQAdwBnADEALgBkAHcAZwA="),lastOpenFile,Protection.ProtectionGuard.DecodeBase64Text("UwBhAHYAZQBNAHkARgBpAGwAZQA="),Autodesk.AutoCAD.Windows.SaveFileDialog.SaveFileDialogFlags.DefaultIsFolder);
+				Autodesk.AutoCAD.Windows.SaveFileDialog dialog=new Autodesk.AutoCAD.Windows.SaveFileDialog(Protection.ProtectionGuard.DecodeBase64Text("3U9YW4dl9k4wUi4ALgAuAA=="),Protection.ProtectionGuard.DecodeBase64Text("bQB5AGQAdwBnADEALgBkAHcAZwA="),extension,Protection.ProtectionGuard.DecodeBase64Text("UwBhAHYAZQBNAHkARgBpAGwAZQA="),Autodesk.AutoCAD.Windows.SaveFileDialog.SaveFileDialogFlags.DefaultIsFolder);
 				DialogResult resultType =dialog.ShowDialog();
 				
 				if(resultType!=DialogResult.OK) return "";
 				return dialog.Filename;
-			}else if(s==Protection.ProtectionGuard.DecodeBase64Text("TwBwAGUAbgA="))
+			}else if(mode==Protection.ProtectionGuard.DecodeBase64Text("TwBwAGUAbgA="))
 			{
-				Autodesk.AutoCAD.Windows.OpenFileDialog dialog=new Autodesk.AutoCAD.Windows.OpenFileDialog(Protection.ProtectionGuard.DecodeBase64Text("U2IAX4dl9k4uAC4ALgA="),"",lastOpenFile,Protection.ProtectionGuard.DecodeBase64Text("TwBwAGUAbgBNAHkARgBpAGwAZQA="),Autodesk.AutoCAD.Windows.OpenFileDialog.OpenFileDialogFlags.DoNotTransferRemoteFiles);
+				Autodesk.AutoCAD.Windows.OpenFileDialog dialog=new Autodesk.AutoCAD.Windows.OpenFileDialog(Protection.ProtectionGuard.DecodeBase64Text("U2IAX4dl9k4uAC4ALgA="),"",extension,Protection.ProtectionGuard.DecodeBase64Text("TwBwAGUAbgBNAHkARgBpAGwAZQA="),Autodesk.AutoCAD.Windows.OpenFileDialog.OpenFileDialogFlags.DoNotTransferRemoteFiles);
 				DialogResult resultType =dialog.ShowDialog();
 				
 				if(resultType!=DialogResult.OK) return "";

@@ -55,10 +55,10 @@ namespace cad
             IsCommandStart = true;
             if (string.Equals(e.GlobalCommandName, Protection.ProtectionGuard.DecodeBase64Text("YwBsAG8AcwBlAA=="), System.StringComparison.OrdinalIgnoreCase) || string.Equals(e.GlobalCommandName, Protection.ProtectionGuard.DecodeBase64Text("XwBjAGwAbwBzAGUA"), System.StringComparison.OrdinalIgnoreCase))
             {
-                LayerMapping.LayerMapper docwork = new LayerMapping.LayerMapper();
+                LayerMapping.LayerMapper mapper = new LayerMapping.LayerMapper();
                 // Blocks are replaced before the closing command runs, while the drawing is still
                 // open.
-                docwork.ReplaceBlocks();
+                mapper.ReplaceBlocks();
             }
         }
 

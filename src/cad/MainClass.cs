@@ -310,7 +310,7 @@ namespace cad
             var ename = entity.GetType().Name;
             if (ename == ProtectionGuard.DecodeBase64Text("TABpAG4AZQA="))
             {
-                // This branch and the one at 310 pass width 0. The polyline branches carry over
+                // This branch and the Polyline3d one pass width 0. The polyline branches carry over
                 // ConstantWidth, divided by UnitFactor because drawpline scales it again.
                 drawpline(entity.Layer, entity.Linetype, 0, typeval);
             }
