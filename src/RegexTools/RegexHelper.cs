@@ -4,8 +4,6 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.ApplicationServices;
 using Document = Autodesk.AutoCAD.ApplicationServices.Document;
-using OpenResult = Autodesk.AutoCAD.EditorInput.PromptSelectionResult;
-using EditorResult = Autodesk.AutoCAD.EditorInput.PromptResult;
 
 namespace RegexTools
 {
